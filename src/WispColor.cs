@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class WispColor : MonoBehaviour {
+	public string type = "Flare";
+
+	void OnSpawn(){
+		ParticleSystem[] particles = GetComponentsInChildren<ParticleSystem>(true);
+		foreach (ParticleSystem sys in particles){
+			// The profile metric indexes GameController colors directly, with no wrapping, so it
+			// must be in range.
+			sys.startColor = GameController.Instance.colors[ProfileController<Profiles, Profile>.CurrentProfile.spriteColors.MetricGet(type)];
+		}
+	}
+
+	void OnValidate(){
+		// Lower-cased because the profile keys used elsewhere, such as "flare" and "wing", are
+		// lower case.
+		type = type.ToLower();
+	}
+}
