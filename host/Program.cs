@@ -1,0 +1,62 @@
+// The start: does Unity's part for the game's scripts. It registers the scenes, boots build index 0,
+// and turns one command a line from standard input into game time and input.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+	public const float FrameTime = 1f / 60f;
+
+	public static int Main(string[] args)
+	{
+		Scenes.Register();
+		EngineLoop.Boot();
+		string line;
+		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+		{
+			if (!Execute(line.Trim()))
+				break;
+		}
+		return 0;
+	}
+
+	/// <summary>Runs one command; false when the command ends the program.</summary>
+	public static bool Execute(string line)
+	{
+		if (line.Length == 0 || line.StartsWith("#"))
+			return true;
+		int space = line.IndexOf(' ');
+		string command = space < 0 ? line : line.Substring(0, space);
+		string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
+		Console.WriteLine("> " + line);
+		switch (command)
+		{
+			case "wait":
+				EngineLoop.Run(float.Parse(argument, CultureInfo.InvariantCulture), FrameTime);
+				return true;
+			case "key":
+				KeyCode key;
+				if (!Enum.TryParse(argument, true, out key))
+				{
+					Console.WriteLine("unknown key: " + argument);
+					return true;
+				}
+				Press(key);
+				return true;
+			case "quit":
+				return false;
+		}
+		Console.WriteLine("unknown command: " + command);
+		return true;
+	}
+
+	/// <summary>Holds a key for one frame, then releases it for one frame.</summary>
+	public static void Press(KeyCode key)
+	{
+		Input.SetKey(key, true);
+		EngineLoop.Step(FrameTime);
+		Input.SetKey(key, false);
+		EngineLoop.Step(FrameTime);
+	}
+}

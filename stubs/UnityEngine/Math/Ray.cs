@@ -1,0 +1,23 @@
+// Stand-in for Unity's Ray (UnityEngine), for running the game headless.
+using System;
+
+namespace UnityEngine
+{
+	[Serializable]
+	public struct Ray
+	{
+		public Vector3 origin;
+		public Vector3 direction;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			this.origin = origin;
+			this.direction = direction.normalized;
+		}
+
+		public Vector3 GetPoint(float distance)
+		{
+			return origin + direction * distance;
+		}
+	}
+}
