@@ -274,15 +274,15 @@ public class Wisp : MonoBehaviour {
 		var baseState = hsm.Root.CreateState("menu", EnterMenu, ExitMenu);
 		var gameState = hsm.Root.CreateState("game", EnterGame, ExitGame);
 		var customizeState = hsm.Root.CreateState("customize", EnterCustomize, ExitCustomize);
-		baseState.CreateTransition((uint)WispSignals.customizeSignal, customizeState);
-		baseState.CreateTransition((uint)WispSignals.gameSignal, gameState);
-		baseState.CreateTransition((uint)WispSignals.menuSignal, baseState);
-		gameState.CreateTransition((uint)WispSignals.customizeSignal, customizeState);
-		gameState.CreateTransition((uint)WispSignals.gameSignal, gameState);
-		gameState.CreateTransition((uint)WispSignals.menuSignal, baseState);
-		customizeState.CreateTransition((uint)WispSignals.customizeSignal, customizeState);
-		customizeState.CreateTransition((uint)WispSignals.gameSignal, gameState);
-		customizeState.CreateTransition((uint)WispSignals.menuSignal, baseState);
+		baseState.CreateTransition(WispSignals.customizeSignal, customizeState);
+		baseState.CreateTransition(WispSignals.gameSignal, gameState);
+		baseState.CreateTransition(WispSignals.menuSignal, baseState);
+		gameState.CreateTransition(WispSignals.customizeSignal, customizeState);
+		gameState.CreateTransition(WispSignals.gameSignal, gameState);
+		gameState.CreateTransition(WispSignals.menuSignal, baseState);
+		customizeState.CreateTransition(WispSignals.customizeSignal, customizeState);
+		customizeState.CreateTransition(WispSignals.gameSignal, gameState);
+		customizeState.CreateTransition(WispSignals.menuSignal, baseState);
 		hsm.Start();
 	}
 

@@ -1,4 +1,4 @@
-using ZalmeLio.Hsm;
+using static ZalmeLio.Hsm;
 using EvlaVex;
 
 /// <summary>

@@ -72,6 +72,15 @@ namespace UnityEngine
 		public static void LogError(object message) { Application.Log(LogType.Error, Convert.ToString(message), ""); }
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
+		public static void LogFormat(Object context, string format, params object[] args) { LogFormat(format, args); }
 		public static void LogException(Exception exception) { Application.Log(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
+	}
+
+	public class WWW
+	{
+		public static string EscapeURL(string s)
+		{
+			return Uri.EscapeDataString(s).Replace("%20", "+");
+		}
 	}
 }

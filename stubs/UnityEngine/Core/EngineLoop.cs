@@ -226,6 +226,7 @@ namespace UnityEngine
 			{
 				_fixedAccumulator -= Time.fixedDeltaTime;
 				Broadcast("FixedUpdate");
+				PhysicsStep.Run();
 				ResumeCoroutines(Coroutine.Phase.Fixed);
 			}
 			while (_toStart.Count > 0)

@@ -83,6 +83,7 @@ namespace UnityEngine
 				if (_transform != null)
 				{
 					t.CopyFrom(_transform);
+					t.TakeHierarchyFrom(_transform);
 					components.Remove(_transform);
 				}
 				_transform = t;
@@ -181,6 +182,11 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+		}
+
+		public void GetComponentsInChildren<T>(List<T> results)
+		{
+			GetComponentsInChildren(false, results);
 		}
 
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)

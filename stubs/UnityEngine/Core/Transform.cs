@@ -18,6 +18,19 @@ namespace UnityEngine
 		Quaternion _localRotation = Quaternion.identity;
 		Vector3 _localScale = Vector3.one;
 
+		/// <summary>Takes the place of the Transform it replaces: the same parent, index and children.</summary>
+		internal void TakeHierarchyFrom(Transform old)
+		{
+			_parent = old._parent;
+			if (_parent != null)
+				_parent._children[_parent._children.IndexOf(old)] = this;
+			_children.AddRange(old._children);
+			foreach (var child in _children)
+				child._parent = this;
+			old._parent = null;
+			old._children.Clear();
+		}
+
 		internal void CopyFrom(Transform other)
 		{
 			_localPosition = other._localPosition;
