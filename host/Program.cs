@@ -13,7 +13,7 @@ public static class Program
 		Scenes.Register();
 		EngineLoop.Boot();
 		string line;
-		while (!EngineLoop.QuitRequested && (line = Console.ReadLine()) != null)
+		while (!EngineLoop.QuitRequested && (line = System.Console.ReadLine()) != null)
 		{
 			if (!Execute(line.Trim()))
 				break;
@@ -29,7 +29,7 @@ public static class Program
 		int space = line.IndexOf(' ');
 		string command = space < 0 ? line : line.Substring(0, space);
 		string argument = space < 0 ? "" : line.Substring(space + 1).Trim();
-		Console.WriteLine("> " + line);
+		System.Console.WriteLine("> " + line);
 		switch (command)
 		{
 			case "wait":
@@ -39,7 +39,7 @@ public static class Program
 				KeyCode key;
 				if (!Enum.TryParse(argument, true, out key))
 				{
-					Console.WriteLine("unknown key: " + argument);
+					System.Console.WriteLine("unknown key: " + argument);
 					return true;
 				}
 				Press(key);
@@ -47,7 +47,7 @@ public static class Program
 			case "quit":
 				return false;
 		}
-		Console.WriteLine("unknown command: " + command);
+		System.Console.WriteLine("unknown command: " + command);
 		return true;
 	}
 
