@@ -435,7 +435,7 @@ public class Arena : MonoBehaviour
 	private void RemoveTileAsync(HexTile t)
 	{
 		float delay                 = 1.5f;
-		SelneVio.InstanceSetting s   = SelneVio.Options.TweenCubicOut();
+		SelneVioOptions s   = SelneVio.Options.TweenCubicOut();
 		SelneVio.MoveBy(t.gameObject, new Vector3(0, 1, -20), delay, s.CallbackEnd(o => ObjectFactory.Recycle(t.gameObject)));
 		SelneVio.RotateBy(t.gameObject, Quaternion.Euler(-90, 0, 0), delay, SelneVio.Options.TweenCubicOut());
 	}
