@@ -346,7 +346,7 @@ public class ProfileData : PelviVio.IJsonSerializable
             return metrics[metricName];
         }
 
-        public int MetricGet(string metricName, int defaultValue)
+        public int MetricGet(string metricName, int defaultValue = 0)
         {
             if (metrics == null || metrics.ContainsKey(metricName) == false)
             {

@@ -345,6 +345,15 @@ namespace PelviVio
 			outValue = defaultValue;
 		}
 		
+		/// <summary>
+		/// Forwards to the non-generic overload taking T, so Get&lt;int[]&gt;( key, defaultValue ) runs
+		/// the int array getter. T must be a type that has such an overload.
+		/// </summary>
+		public T Get<T>( string key, T defaultValue )
+		{
+			return (T)GetType().GetMethod( "Get", new[] { typeof(string), typeof(T) } ).Invoke( this, new object[] { key, defaultValue } );
+		}
+		
 		/// Array Getters
 		/// Bool Array
 		public bool[] Get( string key, bool[] defaultValue )
@@ -549,7 +558,7 @@ namespace PelviVio
 			foreach ( var pair in _elements )
 			{
 				builder.Append("\"");
-				builder.Append( pair.Key );
+				builder.Append( Internal.Json.Escape( pair.Key ) );
 				builder.Append("\":");
 				// Each value writes itself, so nested objects and arrays recurse through Append.
 				pair.Value.Append( builder );

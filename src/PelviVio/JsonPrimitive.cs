@@ -181,9 +181,9 @@ namespace PelviVio
 
 		public override string ToString()
 		{
-			if		 ( IsString	) return "\"" + _value + "\"";
+			if		 ( IsString	) return "\"" + Internal.Json.Escape( (string)_value ) + "\"";
 			else if( IsBoolean ) return (bool)_value ? _TrueString : _FalseString;
-			else						 return _value.ToString();
+			else						 return Convert.ToString( _value, CultureInfo.InvariantCulture );
 		}
 
 		internal override void Append( StringBuilder builder )
@@ -191,13 +191,13 @@ namespace PelviVio
 			if ( IsString)
 			{
 				builder.Append( "\"" );
-				builder.Append( _value );
+				builder.Append( Internal.Json.Escape( (string)_value ) );
 				builder.Append( "\"" );
 			}
 			else if ( IsBoolean )
 				builder.Append( (bool) _value ? _TrueString : _FalseString );
 			else
-				builder.Append( _value );
+				builder.Append( Convert.ToString( _value, CultureInfo.InvariantCulture ) );
 		}
 
 		#endregion //Methods
