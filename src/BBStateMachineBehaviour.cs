@@ -12,6 +12,8 @@ public class BBStateMachineBehaviour : MonoBehaviour
 {
 	public bool debugState;
 
+	public virtual string stateMachineName { get { return GetType().Name; } }
+
 	public System.Action<BBState> onStateEnter;
 	public System.Action<BBState> onStateExit;
 

@@ -1,15 +1,6 @@
 using System;
 using UnityEngine;
 
-public enum CameraFadeAction
-{
-	BlockOnAwake = 0,
-	FadeInOnAwake,
-	FadeOutOnAwake,
-	Managed,
-	None
-}
-
 [ExecuteInEditMode]
 public class CameraFade : MonoBehaviour
 {
@@ -73,14 +64,14 @@ public class CameraFade : MonoBehaviour
 		fade.Block(colour);
 	}
 
-	public static Coroutine FadeCameraOut(Camera camera, Color endColour, float delay, float duration, System.Action callback, SelneVio.JuiceFunction fadeJuice = null)
+	public static Coroutine FadeCameraOut(Camera camera, Color endColour, float delay = 0f, float duration = 1f, System.Action callback = null, SelneVio.JuiceFunction fadeJuice = null)
 	{
 		CameraFade fade = GetFade(camera);
 		fade.awakeAction = CameraFadeAction.Managed;
 		return fade.FadeOut(endColour, delay, duration, callback, fadeJuice);
 	}
 
-	public static Coroutine FadeCameraIn(Camera camera, Color startColour, float delay, float duration, System.Action callback, SelneVio.JuiceFunction fadeJuice = null)
+	public static Coroutine FadeCameraIn(Camera camera, Color startColour, float delay = 0f, float duration = 1f, System.Action callback = null, SelneVio.JuiceFunction fadeJuice = null)
 	{
 		CameraFade fade = GetFade(camera);
 		fade.awakeAction = CameraFadeAction.Managed;

@@ -381,9 +381,9 @@ public class GameController : BBStateMachineBehaviour
 		{
 			Arena.NextLevelResult nextState = Arena.Instance.LevelNext();
 			
-			// Every result except Won loads and plays the next level. Won leaves the state machine
-			// with no state.
-			if ( nextState != Arena.NextLevelResult.Won)
+			// Every result except GameOver loads and plays the next level. GameOver (the end scene is
+			// loading) leaves the state machine with no state.
+			if ( nextState != Arena.NextLevelResult.GameOver)
 			{
 				OnPlay();
 

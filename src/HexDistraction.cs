@@ -68,13 +68,13 @@ public class HexDistraction : HexTile, IVariable {
 		if(argString == "removed") {
 			// Clearing 16 stops beasts treating it as a distractor. Rabbits also lose 64.
 			_flags &= 0xFFFFFFFF ^ ((uint)16);
-			if(tileType == "rabbit") {
+			if(tileType == "Rabbit") {
 				_flags &= 0xFFFFFFFF ^ ((uint)64);
 			}
 		} else if (argString == string.Empty) {
 			EnableRenderers(_localDistractionObject, true);
 			_flags |= 16;
-			if(tileType == "rabbit") {
+			if(tileType == "Rabbit") {
 				_flags |= 64;
 			}
 		}

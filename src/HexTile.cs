@@ -535,7 +535,7 @@ public class HexTile : MonoBehaviour, ISpawnable
 			SoundFactory.Prefetch(jumpSound).SetPosition(transform.position).Play();
 		}
 		
-		float duration = Random.Range(0.18f, 0.22f);		
+		float duration = UnityEngine.Random.Range(0.18f, 0.22f);		
 		if (doMove)
 		{
 			_movedTurn = Arena.Instance.Moves;
@@ -612,7 +612,7 @@ public class HexTile : MonoBehaviour, ISpawnable
 			}	
 			if (!doRotate)
 			{//instant rotate, slower step
-				duration = Random.Range(0.1f, 0.125f);
+				duration = UnityEngine.Random.Range(0.1f, 0.125f);
 			}
 			SelneVio.Juice(graphic, move, 
 				duration, 
