@@ -2,7 +2,10 @@
 // and turns one command a line from standard input into game time and input.
 using System;
 using System.Globalization;
+using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -43,6 +46,26 @@ public static class Program
 					return true;
 				}
 				Press(key);
+				return true;
+			case "click":
+				var target = UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(go => go.name == argument);
+				if (target == null)
+				{
+					System.Console.WriteLine("no active element named " + argument);
+					return true;
+				}
+				EventSystem.Click(target);
+				EngineLoop.Step(FrameTime);
+				return true;
+			case "type":
+				var field = UnityEngine.Object.FindObjectsOfType<InputField>().FirstOrDefault(f => f.isFocused);
+				if (field == null)
+				{
+					System.Console.WriteLine("no focused input field");
+					return true;
+				}
+				field.Submit(argument);
+				EngineLoop.Step(FrameTime);
 				return true;
 			case "quit":
 				return false;

@@ -35,6 +35,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Makes a ScriptableObject asset as loading it does: fill sets its data, then Awake and OnEnable run.</summary>
+		public static T CreateAsset<T>(Action<T> fill) where T : ScriptableObject
+		{
+			return (T)ScriptableObject.Create(typeof(T), so => fill((T)so));
+		}
+
 		/// <summary>Clears every object, scene, preference and timer, for a fresh start in the same process.</summary>
 		public static void Reset()
 		{

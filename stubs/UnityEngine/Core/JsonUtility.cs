@@ -62,7 +62,7 @@ namespace UnityEngine
 					list.Add(Read(item, type.GetGenericArguments()[0], null));
 				return list;
 			}
-			var target = existing ?? Activator.CreateInstance(type, true);
+			var target = existing ?? Serializer.Create(type);
 			Fill(element, target);
 			return target;
 		}

@@ -17,8 +17,15 @@ namespace UnityEngine
 
 		public static ScriptableObject CreateInstance(Type type)
 		{
+			return Create(type, null);
+		}
+
+		/// <summary>Makes an instance; fill gives it its data before Awake and OnEnable, as loading an asset does.</summary>
+		internal static ScriptableObject Create(Type type, Action<ScriptableObject> fill)
+		{
 			var instance = (ScriptableObject)Activator.CreateInstance(type, true);
 			Serializer.FillDefaults(instance);
+			fill?.Invoke(instance);
 			Messages.Call(instance, "Awake", null, false);
 			Messages.Call(instance, "OnEnable", null, false);
 			return instance;

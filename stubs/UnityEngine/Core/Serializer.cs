@@ -19,16 +19,37 @@ namespace UnityEngine
 			var list = new List<FieldInfo>();
 			for (var t = type; t != null && t != typeof(Object) && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+					if (!f.IsInitOnly && (f.Attributes & FieldAttributes.NotSerialized) == 0 && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))
+						&& IsSerializable(f.FieldType))
 						list.Add(f);
 			return _fields[type] = list.ToArray();
+		}
+
+		/// <summary>What Unity serializes: primitives, strings, enums, structs, Unity objects, [Serializable] classes, and arrays and lists of them.</summary>
+		static bool IsSerializable(Type type)
+		{
+			if (type.IsPrimitive || type.IsEnum || type == typeof(string) || typeof(Object).IsAssignableFrom(type))
+				return true;
+			if (type.IsArray)
+				return type.GetArrayRank() == 1 && IsSerializable(type.GetElementType());
+			if (IsList(type))
+				return IsSerializable(type.GetGenericArguments()[0]);
+			if (type.IsValueType)
+				return !type.IsGenericType;
+			return IsSerializableClass(type) && !(type.Namespace ?? "").StartsWith("System");
 		}
 
 		static bool IsSerializableClass(Type type)
 		{
 			return type.IsClass && !type.IsAbstract && !typeof(Object).IsAssignableFrom(type) && !typeof(Delegate).IsAssignableFrom(type)
-				&& type.IsDefined(typeof(SerializableAttribute), false) && !type.IsGenericTypeDefinition
-				&& type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+				&& type.IsDefined(typeof(SerializableAttribute), false) && !type.IsGenericTypeDefinition;
+		}
+
+		/// <summary>A new instance as the serializer makes it: by the parameterless constructor, or without one.</summary>
+		internal static object Create(Type type)
+		{
+			return type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+				? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
 		}
 
 		static bool IsList(Type type)
@@ -54,7 +75,7 @@ namespace UnityEngine
 					else if (IsList(type))
 						value = Activator.CreateInstance(type);
 					else if (IsSerializableClass(type) && depth < MaxDepth)
-						value = Activator.CreateInstance(type, true);
+						value = Create(type);
 					else
 						continue;
 					f.SetValue(target, value);
@@ -150,7 +171,7 @@ namespace UnityEngine
 			var type = value.GetType();
 			if (depth < MaxDepth && (IsSerializableClass(type) || (type.IsValueType && !type.IsPrimitive && !type.IsEnum && type.IsDefined(typeof(SerializableAttribute), false))))
 			{
-				var copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+				var copy = type.IsValueType ? value : Create(type);
 				CopyFields(value, copy, map, depth + 1);
 				return copy;
 			}
