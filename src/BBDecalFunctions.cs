@@ -125,6 +125,53 @@ public static class BBDecalFunctions {
 		return Vector3.Lerp(lineStart, lineEnd, u);
 	}
 	
+	/// <summary>
+	/// Finds u,v in the xy plane with p = bilinear(p0 at (0,0), p1 at (1,0), p2 at (0,1), p3 at
+	/// (1,1)). Returns how many solutions lie inside the quad; uv is the first, uvAlt the second.
+	/// </summary>
+	public static int InverseBilerp(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, Vector3 p, out Vector2 uv, out Vector2 uvAlt) {
+		Vector2 e = (Vector2)(p1 - p0);
+		Vector2 f = (Vector2)(p2 - p0);
+		Vector2 g = (Vector2)(p0 - p1 - p2 + p3);
+		Vector2 h = (Vector2)(p - p0);
+		uv = uvAlt = Vector2.zero;
+		
+		// h = u*e + v*f + u*v*g; crossing h - v*f with its direction e + v*g leaves a quadratic in v.
+		float a = Vector2Cross(g, f);
+		float b = Vector2Cross(h, g) + Vector2Cross(e, f);
+		float c = Vector2Cross(h, e);
+		float[] roots;
+		
+		if (Mathf.Abs(a) < EPSILON * EPSILON) {
+			if (Mathf.Abs(b) < EPSILON * EPSILON)
+				return 0;
+			roots = new float[] { -c / b };
+		}
+		else {
+			float discriminant = b * b - 4 * a * c;
+			if (discriminant < 0)
+				return 0;
+			float root = Mathf.Sqrt(discriminant);
+			roots = new float[] { (-b + root) / (2 * a), (-b - root) / (2 * a) };
+		}
+		
+		int found = 0;
+		foreach (float v in roots) {
+			Vector2 along = h - v * f;
+			Vector2 direction = e + v * g;
+			float u = Mathf.Abs(direction.x) > Mathf.Abs(direction.y) ? along.x / direction.x : along.y / direction.y;
+			
+			if (!InRange(u, 0, 1) || !InRange(v, 0, 1))
+				continue;
+			if (found == 0)
+				uv = new Vector2(u, v);
+			else
+				uvAlt = new Vector2(u, v);
+			found++;
+		}
+		return found;
+	}
+	
 	static bool InRange(float val, float range_min, float range_max) {
 		// Widens the range by EPSILON at both ends, so 1.0005 still counts as inside 0 to 1.
 		return val + EPSILON >= range_min && val - EPSILON <= range_max;

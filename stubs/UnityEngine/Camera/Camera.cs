@@ -26,11 +26,8 @@ namespace UnityEngine
 			get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera")); }
 		}
 
-		/// <summary>The camera being rendered: nothing renders here, so there is none.</summary>
-		public static Camera current
-		{
-			get { return null; }
-		}
+		/// <summary>The camera being rendered, during the frame loop's render pass; null outside it.</summary>
+		public static Camera current { get; internal set; }
 
 		public float fieldOfView { get { return _fieldOfView; } set { _fieldOfView = value; } }
 		public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }

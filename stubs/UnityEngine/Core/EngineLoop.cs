@@ -221,20 +221,28 @@ namespace UnityEngine
 					c.Step();
 		}
 
+		/// <summary>The render pass draws nothing, but each enabled camera's scripts get OnPreRender and OnPostRender.</summary>
+		static void Render()
+		{
+			foreach (Camera camera in FindObjects(typeof(Camera)))
+			{
+				if (!camera.enabled)
+					continue;
+				Camera.current = camera;
+				foreach (var message in new[] { "OnPreRender", "OnPostRender" })
+					foreach (var c in camera.gameObject.components.ToArray())
+						if (c.enableCalled && !c.destroyed)
+							Messages.Run(c, message);
+			}
+			Camera.current = null;
+		}
+
 		/// <summary>Runs one frame of deltaTime seconds (before timeScale).</summary>
 		public static void Step(float deltaTime)
 		{
 			Time.Advance(deltaTime);
 			Input.BeginFrame();
 			SceneManager.Update();
-			_fixedAccumulator += Time.deltaTime;
-			while (_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
-			{
-				_fixedAccumulator -= Time.fixedDeltaTime;
-				Broadcast("FixedUpdate");
-				PhysicsStep.Run();
-				ResumeCoroutines(Coroutine.Phase.Fixed);
-			}
 			while (_toStart.Count > 0)
 			{
 				var batch = _toStart.ToList();
@@ -249,9 +257,18 @@ namespace UnityEngine
 					Messages.Run(c, "Start");
 				}
 			}
+			_fixedAccumulator += Time.deltaTime;
+			while (_fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0)
+			{
+				_fixedAccumulator -= Time.fixedDeltaTime;
+				Broadcast("FixedUpdate");
+				PhysicsStep.Run();
+				ResumeCoroutines(Coroutine.Phase.Fixed);
+			}
 			Broadcast("Update");
 			ResumeCoroutines(Coroutine.Phase.Update);
 			Broadcast("LateUpdate");
+			Render();
 			ResumeCoroutines(Coroutine.Phase.EndOfFrame);
 			foreach (var entry in _destroyQueue.Where(e => e.time <= Time.time).ToList())
 			{
