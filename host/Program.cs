@@ -14,6 +14,7 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Scenes.Register();
+		Messenger.AddListener<MessageGameState>(m => Debug.Log("[state] " + m.state));
 		EngineLoop.Boot();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = System.Console.ReadLine()) != null)
@@ -66,6 +67,16 @@ public static class Program
 				}
 				field.Submit(argument);
 				EngineLoop.Step(FrameTime);
+				return true;
+			case "tile":
+				if (Arena.Instance == null || Camera.main == null)
+				{
+					System.Console.WriteLine("no board");
+					return true;
+				}
+				var cell = Arena.Instance.transform.TransformPoint(LevelData.GetTilePosition(int.Parse(argument, CultureInfo.InvariantCulture)));
+				Input.SetMousePosition(Camera.main.WorldToScreenPoint(cell));
+				Press(KeyCode.Mouse0);
 				return true;
 			case "quit":
 				return false;

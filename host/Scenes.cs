@@ -1,5 +1,4 @@
 // The scenes of the game's build, made in code from the game's own components, in build order.
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,6 +7,7 @@ public static class Scenes
 {
 	public static void Register()
 	{
+		Assets.Load();
 		SceneManager.sceneLoaded += (scene, mode) =>
 		{
 			var kept = Object.FindObjectsOfType<GameObject>().Where(go => go.transform.parent == null && go.scene.buildIndex == -1);
@@ -15,23 +15,18 @@ public static class Scenes
 				string.Join(", ", kept.Select(go => go.name))));
 		};
 		SceneManager.AddScene("boot", Boot);
-		SceneManager.AddScene("splash", () => { });
-	}
-
-	/// <summary>The prefabs Initialize copies and keeps across scenes.</summary>
-	static List<GameObject> PersistentPrefabs()
-	{
-		var prefabs = new List<GameObject>();
-		EngineLoop.CreateAssets(() =>
-		{
-			prefabs.Add(new GameObject("SteamManager", typeof(SteamManager)));
-		});
-		return prefabs;
+		SceneManager.AddScene("splash", FrontScenes.Splash);
+		SceneManager.AddScene("intro", FrontScenes.Intro);
+		SceneManager.AddScene("mainLevelLoad", FrontScenes.MainLevelLoad);
+		SceneManager.AddScene("mainLevel", MainLevel.Build);
+		SceneManager.AddScene("credits", FrontScenes.Credits);
+		SceneManager.AddScene("endGameCredits", FrontScenes.EndGameCredits);
+		SceneManager.AddScene("demoEnd", FrontScenes.DemoEnd);
 	}
 
 	static void Boot()
 	{
 		var initialize = new GameObject("Initialize").AddComponent<Initialize>();
-		initialize.initializeGameObjects = PersistentPrefabs();
+		initialize.initializeGameObjects = Assets.Persistent();
 	}
 }

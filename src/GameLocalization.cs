@@ -108,6 +108,9 @@ public class GameLocalization : ScriptableObject
 
                 // Strings from the derived language win over the base language.
                 Join(extendLocale);
+                // The base's load overwrote the name and code; the derived language keeps its own.
+                fullname = extendLocale.fullname;
+                code = extendLocale.code;
             }
         }
 

@@ -13,7 +13,7 @@ namespace UnityEngine
 		public float m02, m12, m22, m32;
 		public float m03, m13, m23, m33;
 
-		public float this[int row, int column]
+		float this[int row, int column]
 		{
 			get { return Unsafe.Add(ref m00, row + column * 4); }
 			set { Unsafe.Add(ref m00, row + column * 4) = value; }

@@ -1,0 +1,42 @@
+using UnityEngine;
+using Xunit;
+
+/// <summary>The game's own libraries as the game calls them: messages and profiles.</summary>
+public class LibraryTests : EngineTest
+{
+	[Fact]
+	public void AGameMessageReachesItsListenersUntilOneUsesIt()
+	{
+		var heard = new System.Collections.Generic.List<string>();
+		System.Action<MessageGameState> first = m => { heard.Add("first " + m.state); m.Use(); };
+		System.Action<MessageGameState> second = m => heard.Add("second " + m.state);
+		Messenger.AddListener(second);
+		Messenger.AddListener(first, 1);
+
+		MessageGameState.Send(GameStateName.Play);
+		Messenger.RemoveListener(first);
+		MessageGameState.Send(GameStateName.Debrief);
+		Messenger.RemoveListener(second);
+
+		Assert.Equal(new[] { "first Play", "second Debrief" }, heard);
+	}
+
+	[Fact]
+	public void AProfileIsSavedAndLoadedBackAndATamperedOneIsRefused()
+	{
+		Assets.Load();
+		new GameObject("Profiles").AddComponent<Profiles>();
+		var profile = Profiles.CreateProfile(0);
+		profile.lastLevel = 7;
+		profile.UnlockLevel(3);
+		Profiles.SaveProfile(profile);
+
+		var loaded = Profiles.LoadProfile(0);
+		Assert.Equal(7, loaded.lastLevel);
+		Assert.True(loaded.IsLevelUnlocked(3));
+
+		var saved = PlayerPrefs.GetString(Profiles.ProfileName(0));
+		PlayerPrefs.SetString(Profiles.ProfileName(0), saved.Replace("7", "9"));
+		Assert.Null(Profiles.LoadProfile(0));
+	}
+}
