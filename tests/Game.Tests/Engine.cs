@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +11,9 @@ using Xunit;
 /// <summary>Base of every test: a fresh engine, a data folder of its own, and the errors the game logged.</summary>
 public abstract class EngineTest : IDisposable
 {
+	/// <summary>The game's static fields as a fresh process has them; each test starts from them again.</summary>
+	static readonly List<(FieldInfo field, object value)> _statics = Snapshot();
+
 	protected readonly List<string> errors = new List<string>();
 	readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
@@ -16,7 +21,29 @@ public abstract class EngineTest : IDisposable
 	{
 		Application.persistentDataPath = _dataFolder;
 		EngineLoop.Reset();
+		foreach (var entry in _statics)
+			entry.field.SetValue(null, Copy(entry.value));
 		Application.logMessageReceived += OnLog;
+	}
+
+	static List<(FieldInfo, object)> Snapshot()
+	{
+		var statics = new List<(FieldInfo, object)>();
+		foreach (var type in typeof(GameController).Assembly.GetTypes())
+			if (!type.ContainsGenericParameters)
+				foreach (var field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!field.IsLiteral && !field.IsInitOnly)
+						statics.Add((field, Copy(field.GetValue(null))));
+		return statics;
+	}
+
+	static object Copy(object value)
+	{
+		if (value is Array array)
+			return array.Clone();
+		if (value is IList || value is IDictionary)
+			return Activator.CreateInstance(value.GetType(), value);
+		return value;
 	}
 
 	void OnLog(string condition, string stackTrace, LogType type)

@@ -41,11 +41,15 @@ namespace UnityEngine
 			return (T)ScriptableObject.Create(typeof(T), so => fill((T)so));
 		}
 
-		/// <summary>Clears every object, scene, preference and timer, for a fresh start in the same process.</summary>
+		/// <summary>Drops every object (as ending the process would: no messages), scene, preference and timer, for a fresh start in the same process.</summary>
 		public static void Reset()
 		{
-			foreach (var go in _objects.ToList())
-				go.DestroyNow();
+			foreach (var go in _objects)
+			{
+				go.destroyed = true;
+				foreach (var component in go.components)
+					component.destroyed = true;
+			}
 			_objects.Clear();
 			_pending.Clear();
 			_toStart.Clear();

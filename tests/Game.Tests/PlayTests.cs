@@ -1,0 +1,105 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The start, and levels played by clicking tiles as a person does through the host's commands.</summary>
+public class PlayTests : EngineTest
+{
+	static void Run(params string[] commands)
+	{
+		foreach (var command in commands)
+			Program.Execute(command);
+	}
+
+	/// <summary>Boots, replaces level 0 with a board of the given cells, and opens the main level.</summary>
+	static void MainMenu(params (int cell, string type)[] board)
+	{
+		PlayerPrefs.SetString("Language", "en-GB");
+		var boot = new System.Action(() => { Scenes.Register(); EngineLoop.Boot(); });
+		boot();
+		if (board.Length > 0)
+		{
+			var tiles = Enumerable.Range(0, 64).Select(i => "{\"tileType\":\"" + board.Where(b => b.cell == i).Select(b => b.type).DefaultIfEmpty("Null").First() + "\"}");
+			JsonUtility.FromJsonOverwrite("{\"par\":1,\"tiles\":[" + string.Join(",", tiles) + "]}", Assets.Levels[0]);
+		}
+		Wait(0.1f);
+		SceneManager.LoadScene("mainLevel");
+		Wait(3f);
+	}
+
+	static HexTile Tile(string type)
+	{
+		return Arena.Instance.Tiles.First(t => t.tileType == type);
+	}
+
+	static int Cell(HexTile tile)
+	{
+		return Arena.Instance.ClosestGrid(tile.transform.position);
+	}
+
+	[Fact]
+	public void TheStartReachesTheMainMenu()
+	{
+		PlayerPrefs.SetString("Language", "en-GB");
+		Boot();
+		Wait(25f);
+
+		Assert.Equal("mainLevel", SceneManager.GetActiveScene().name);
+		Assert.IsType<GameController.MainMenuState>(GameController.Instance.state);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void AWonLevelIsScoredAndItsStarsSaved()
+	{
+		MainMenu((26, "Girl"), (27, "Sprite"), (28, "Cottage"), (35, "Flowers"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 15");
+
+		Assert.IsType<GameController.DebriefState>(GameController.Instance.state);
+		Profiles.profiles[0] = null;
+		Assert.Equal(3, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void AMoveThatPutsTheGirlNextToAWolfIsRolledBack()
+	{
+		MainMenu((26, "Girl"), (27, "Sprite"), (36, "Wolf"), (0, "Cottage"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
+
+		Assert.Equal(26, Cell(Tile("Girl")));
+		Assert.Equal(0, Arena.Instance.Moves);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void TheTileRules()
+	{
+		// A rabbit beside the wolf distracts it, so the girl may pass next to it.
+		MainMenu((26, "Girl"), (27, "Sprite"), (36, "Wolf"), (37, "Rabbit"), (0, "Cottage"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
+		Assert.Equal(27, Cell(Tile("Girl")));
+
+		// A beast may not move next to a campfire.
+		EngineLoop.Reset();
+		MainMenu((26, "Wolf"), (27, "Sprite"), (28, "CampFire"), (0, "Girl"), (7, "Cottage"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
+		Assert.Equal(26, Cell(Tile("Wolf")));
+
+		// A woodcutter clears the obstacle beside him, and an uncollected berry bush is lost.
+		EngineLoop.Reset();
+		MainMenu((26, "WoodCutter"), (27, "Sprite"), (28, "BerryBush"), (0, "Girl"), (7, "Cottage"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
+		Assert.Equal("removed", Tile("BerryBush").state);
+		Assert.True(GameController.Instance.statePlay.buttons.berry.isLost);
+
+		// At the cottage with a flower still uncollected, the level is not won.
+		EngineLoop.Reset();
+		MainMenu((26, "Girl"), (27, "Sprite"), (28, "Cottage"), (0, "Flowers"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 5");
+		Assert.Equal(27, Cell(Tile("Girl")));
+		Assert.False(Arena.Instance.GameOver);
+		Assert.Empty(errors);
+	}
+}
