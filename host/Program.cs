@@ -14,7 +14,8 @@ public static class Program
 	public static int Main(string[] args)
 	{
 		Scenes.Register();
-		Messenger.AddListener<MessageGameState>(m => Debug.Log("[state] " + m.state));
+		Messenger.AddListener<MessageGameState>(m => Debug.Log("[state] " + m.state
+			+ (GameController.Instance != null && GameController.Instance.state != null ? " (" + GameController.Instance.state.GetType().Name + ")" : "")));
 		EngineLoop.Boot();
 		string line;
 		while (!EngineLoop.QuitRequested && (line = System.Console.ReadLine()) != null)

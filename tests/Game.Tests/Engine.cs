@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -57,6 +59,38 @@ public abstract class EngineTest : IDisposable
 	{
 		Scenes.Register();
 		EngineLoop.Boot();
+	}
+
+	protected static void Run(params string[] commands)
+	{
+		foreach (var command in commands)
+			Program.Execute(command);
+	}
+
+	/// <summary>Boots, replaces level 0 with a board of the given cells, and opens the main level.</summary>
+	protected static void MainMenu(params (int cell, string type)[] board)
+	{
+		PlayerPrefs.SetString("Language", "en-GB");
+		var boot = new System.Action(() => { Scenes.Register(); EngineLoop.Boot(); });
+		boot();
+		if (board.Length > 0)
+		{
+			var tiles = Enumerable.Range(0, 64).Select(i => "{\"tileType\":\"" + board.Where(b => b.cell == i).Select(b => b.type).DefaultIfEmpty("Null").First() + "\"}");
+			JsonUtility.FromJsonOverwrite("{\"par\":1,\"tiles\":[" + string.Join(",", tiles) + "]}", Assets.Levels[0]);
+		}
+		Wait(0.1f);
+		SceneManager.LoadScene("mainLevel");
+		Wait(3f);
+	}
+
+	protected static HexTile Tile(string type)
+	{
+		return Arena.Instance.Tiles.First(t => t.tileType == type);
+	}
+
+	protected static int Cell(HexTile tile)
+	{
+		return Arena.Instance.ClosestGrid(tile.transform.position);
 	}
 
 	protected static void Wait(float seconds)

@@ -39,4 +39,21 @@ public class LibraryTests : EngineTest
 		PlayerPrefs.SetString(Profiles.ProfileName(0), saved.Replace("7", "9"));
 		Assert.Null(Profiles.LoadProfile(0));
 	}
+
+	[Fact]
+	public void TheWispStateMachineChangesStateOnItsSignals()
+	{
+		MainMenu();
+		var wisp = Wisp.instance;
+		Assert.Equal(8f, wisp.xDivergance);
+
+		wisp.SetState(WispSignals.gameSignal);
+		Assert.Equal(0.5f, wisp.xDivergance);
+		wisp.xDivergance = 3f;
+		wisp.SetState(WispSignals.gameSignal);
+		Assert.Equal(0.5f, wisp.xDivergance);
+
+		wisp.SetState(WispSignals.menuSignal);
+		Assert.Equal(8f, wisp.xDivergance);
+	}
 }

@@ -6,38 +6,6 @@ using Xunit;
 /// <summary>The start, and levels played by clicking tiles as a person does through the host's commands.</summary>
 public class PlayTests : EngineTest
 {
-	static void Run(params string[] commands)
-	{
-		foreach (var command in commands)
-			Program.Execute(command);
-	}
-
-	/// <summary>Boots, replaces level 0 with a board of the given cells, and opens the main level.</summary>
-	static void MainMenu(params (int cell, string type)[] board)
-	{
-		PlayerPrefs.SetString("Language", "en-GB");
-		var boot = new System.Action(() => { Scenes.Register(); EngineLoop.Boot(); });
-		boot();
-		if (board.Length > 0)
-		{
-			var tiles = Enumerable.Range(0, 64).Select(i => "{\"tileType\":\"" + board.Where(b => b.cell == i).Select(b => b.type).DefaultIfEmpty("Null").First() + "\"}");
-			JsonUtility.FromJsonOverwrite("{\"par\":1,\"tiles\":[" + string.Join(",", tiles) + "]}", Assets.Levels[0]);
-		}
-		Wait(0.1f);
-		SceneManager.LoadScene("mainLevel");
-		Wait(3f);
-	}
-
-	static HexTile Tile(string type)
-	{
-		return Arena.Instance.Tiles.First(t => t.tileType == type);
-	}
-
-	static int Cell(HexTile tile)
-	{
-		return Arena.Instance.ClosestGrid(tile.transform.position);
-	}
-
 	[Fact]
 	public void TheStartReachesTheMainMenu()
 	{
@@ -80,6 +48,7 @@ public class PlayTests : EngineTest
 		MainMenu((26, "Girl"), (27, "Sprite"), (36, "Wolf"), (37, "Rabbit"), (0, "Cottage"));
 		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
 		Assert.Equal(27, Cell(Tile("Girl")));
+		Assert.Equal(Tile("Girl").transform.position, Tile("Girl").graphic.transform.position);
 
 		// A beast may not move next to a campfire.
 		EngineLoop.Reset();
