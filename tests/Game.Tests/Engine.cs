@@ -17,6 +17,7 @@ public abstract class EngineTest : IDisposable
 	static readonly List<(FieldInfo field, object value)> _statics = Snapshot();
 
 	protected readonly List<string> errors = new List<string>();
+	protected readonly List<string> log = new List<string>();
 	readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
 
 	protected EngineTest()
@@ -50,6 +51,7 @@ public abstract class EngineTest : IDisposable
 
 	void OnLog(string condition, string stackTrace, LogType type)
 	{
+		log.Add(condition);
 		if (type == LogType.Error || type == LogType.Exception)
 			errors.Add(condition + "\n" + stackTrace);
 	}

@@ -38,6 +38,7 @@ public class PlayTests : EngineTest
 
 		Assert.Equal(26, Cell(Tile("Girl")));
 		Assert.Equal(0, Arena.Instance.Moves);
+		Assert.Contains("Audio: play sfxTileNudge", log);
 		Assert.Empty(errors);
 	}
 
