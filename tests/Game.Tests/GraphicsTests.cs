@@ -366,20 +366,29 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(new[] { Color.red, Color.red, Color.red, Color.red }, copy.colors);
 		Assert.Empty(quad.colors);
 
-		// ScaleMeshToText moves the caps out by half the growth and stretches the middle; text here has no laid-out
-		// bounds, so the width is the clamp's minimum, 6 for a range of 4.
+		// ScaleMeshToText fits the mesh of range 4 to the text's width (half a unit a character at font size 10),
+		// clamped to 2..10: the caps move out by half the growth and the middle stretches, at each change of text.
 		var label = Inactive("label");
 		var scaler = label.AddComponent<ScaleMeshToText>();
 		scaler.textMesh = new GameObject("text").AddComponent<TextMesh>();
+		scaler.textMesh.fontSize = 10;
 		scaler.xRange = 2;
-		scaler.xMin = 3;
-		scaler.xMax = 10;
+		scaler.xMin = 1;
+		scaler.xMax = 5;
 		scaler.sharedMesh = new Mesh();
 		scaler.sharedMesh.vertices = new[] { new Vector3(-3, 0, 0), new Vector3(-1, 1, 0), new Vector3(0, 0, 0), new Vector3(1, 1, 0), new Vector3(3, 0, 0) };
 		label.SetActive(true);
-		Wait(0.02f);
-		Assert.Equal(new[] { -4f, -1.5f, 0f, 1.5f, 4f }, System.Array.ConvertAll(label.GetComponent<MeshFilter>().sharedMesh.vertices, v => v.x));
-		Assert.Equal(new Vector3(8, 1, 0), label.GetComponent<BoxCollider>().size);
+		float[] Fit(int characters)
+		{
+			scaler.textMesh.text = new string('x', characters);
+			Wait(0.02f);
+			return System.Array.ConvertAll(label.GetComponent<MeshFilter>().sharedMesh.vertices, v => v.x);
+		}
+		Assert.Equal(new[] { -2f, -0.5f, 0f, 0.5f, 2f }, Fit(0));
+		Assert.Equal(new[] { -4f, -1.5f, 0f, 1.5f, 4f }, Fit(12));
+		Assert.Equal(new[] { -5f, -2f, 0f, 2f, 5f }, Fit(16));
+		Assert.Equal(new[] { -6f, -2.5f, 0f, 2.5f, 6f }, Fit(40));
+		Assert.Equal(new Vector3(12, 1, 0), label.GetComponent<BoxCollider>().size);
 
 		// UIAmbientShadow puts a band, opaque at the polygon and clear at the radius, under the graphic.
 		var ui = new GameObject("panel", typeof(RectTransform));
@@ -465,6 +474,35 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(new[] { ballCollider }, parent.entered);
 	}
 
+	class Played : MonoBehaviour
+	{
+		public List<float> times = new List<float>();
+		void OnPlay() { times.Add(Time.time); }
+	}
+
+	[Fact]
+	public void RandomTransitionTriggersItsStateAfterARandomDelay()
+	{
+		var play = new AnimationClip { name = "Play", events = new[] { new AnimationEvent { functionName = "OnPlay", time = 0 } } };
+		var controller = new RuntimeAnimatorController(new AnimationClip { name = "Idle", wrapMode = WrapMode.Loop }, play) { defaultState = "Idle" };
+		var transition = ScriptableObject.CreateInstance<RandomTransition>();
+		transition.min = 1;
+		transition.max = 2;
+		controller.AddBehaviour("Idle", transition);
+		var go = Inactive("animated");
+		var played = go.AddComponent<Played>();
+		go.AddComponent<Animator>().runtimeAnimatorController = controller;
+		Random.InitState(3);
+		float deadline = Time.time + Random.Range(1f, 2f);
+		Random.InitState(3);
+		go.SetActive(true);
+		Wait(3f);
+
+		// Entering Idle drew the delay; the first update past it set the trigger, and Play started the frame after.
+		Assert.Single(played.times);
+		Assert.InRange(played.times[0] - deadline, 1 / 60f, 2.01f / 60f);
+	}
+
 	[Fact]
 	public void QualityAndPostEffectsFollowTheQualityLevel()
 	{
@@ -526,6 +564,15 @@ public class GraphicsTests : EngineTest
 		var exclusive = Inactive("exclusive").AddComponent<PlatformExclusive>();
 		exclusive.pairs = new List<PlatformExclusive.Pair> { new PlatformExclusive.Pair { gameObject = new List<GameObject> { hidden } } };
 
+		var platform = Inactive("platform");
+		var platformLabel = platform.AddComponent<PlatformLabel>();
+		platformLabel.label = platform.AddComponent<UnityEngine.UI.Text>();
+		platformLabel.desktopText = "Click";
+		platformLabel.mobileText = "Tap";
+		platformLabel.overrideDesktopPivot = platformLabel.overrideMobilePivot = true;
+		platformLabel.desktopPivot = TextAnchor.MiddleRight;
+		platform.AddComponent<ScaleByPlatform>().desktopScale = 0.8f;
+
 		var receiver = Inactive("receiver");
 		var log = receiver.AddComponent<Receiver>();
 		var message = receiver.AddComponent<InitializationMessage>();
@@ -533,7 +580,7 @@ public class GraphicsTests : EngineTest
 		message.message = "Ping";
 		message.messageParameter = "hello";
 
-		foreach (var go in new[] { grid.gameObject, exclusive.gameObject, receiver })
+		foreach (var go in new[] { grid.gameObject, exclusive.gameObject, platform, receiver })
 			go.SetActive(true);
 		Wait(0.05f);
 
@@ -542,8 +589,129 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(new Vector3(1.5f, 2.25f, 0), items[3].transform.localPosition);
 		Assert.Equal(new Vector3(2.5f, 0, 0), items[4].transform.localPosition);
 		Assert.False(hidden.activeSelf);
+		// The stand-in is a desktop player.
+		Assert.Equal("Click", platformLabel.label.text);
+		Assert.Equal(TextAnchor.MiddleRight, platformLabel.label.alignment);
+		Assert.Equal(0.8f * Vector3.one, platform.transform.localScale);
 		Assert.Equal("hello", log.got);
 		Assert.Null(receiver.GetComponent<InitializationMessage>());
+	}
+
+	[Fact]
+	public void MainLevelPiecesFollowSeasonsStarsAndTouches()
+	{
+		MainMenu();
+		var seasonal = Inactive("seasonal");
+		var flare = seasonal.AddComponent<bbFlare>();
+		var snow = new bbFlare.FlareBlob { materials = new[] { new Material((Shader)null) } };
+		Set(snow, "_name", "Snow");
+		flare.blobs.Add(snow);
+		var seasonalFlare = seasonal.AddComponent<SeasonalFlare>();
+		Set(seasonalFlare, "flare", flare);
+		Set(seasonalFlare, "defaultBlob", new SeasonalFlare.EnabledBlob { blobName = "Snow" });
+		Set(seasonalFlare, "seasonalBlobs", new List<SeasonalFlare.SeasonableBlob> { new SeasonalFlare.SeasonableBlob { blobName = "Snow", enabled = true, season = Arena.Season.Winter } });
+		var random = seasonal.AddComponent<RandomActive>();
+		random.minActive = 1;
+		random.maxActive = 3;
+		var meshes = seasonal.AddComponent<RandomMesh>();
+		meshes.sharedMeshes = new List<Mesh> { new Mesh(), new Mesh(), new Mesh() };
+		var bodies = new Rigidbody[2];
+		for (int i = 0; i < 4; i++)
+		{
+			var child = new GameObject("child");
+			child.transform.SetParent(seasonal.transform);
+			child.transform.localPosition = Vector3.right * i;
+			random.gameObjects.Add(child);
+			meshes.filters.Add(child.AddComponent<MeshFilter>());
+			if (i < 2)
+				bodies[i] = child.AddComponent<Rigidbody>();
+		}
+		bodies[1].isKinematic = true;
+		bodies[0].gameObject.AddComponent<HingeJoint>().connectedBody = bodies[1];
+		seasonal.AddComponent<RigidbodyStorage>();
+		seasonal.SetActive(true);
+		Assert.False(snow.enabled);
+
+		// Each season message: the season's blob (else the default), 1..3 children on, a mesh per filter, the moving
+		// body put back and stopped (the kinematic one left, the joint kept).
+		var counts = new HashSet<int>();
+		var picks = new HashSet<Mesh>();
+		Random.InitState(1);
+		for (int i = 0; i < 12; i++)
+		{
+			bodies[0].transform.position = bodies[1].transform.position = new Vector3(9, 9, 9);
+			bodies[0].velocity = Vector3.up;
+			MessageSetSeason.Send((Arena.Season)(i % 6));
+			Assert.Equal(i % 6 == (int)Arena.Season.Winter, snow.enabled);
+			counts.Add(random.gameObjects.FindAll(g => g.activeSelf).Count);
+			meshes.filters.ForEach(f => picks.Add(f.sharedMesh));
+			Assert.Equal(Vector3.zero, bodies[0].transform.localPosition);
+			Assert.Equal(Vector3.zero, bodies[0].velocity);
+			Assert.Equal(new Vector3(9, 9, 9), bodies[1].transform.position);
+			Assert.Same(bodies[1], bodies[0].GetComponent<HingeJoint>().connectedBody);
+		}
+		Assert.Equal(new HashSet<int> { 1, 2, 3 }, counts);
+		Assert.Equal(3, picks.Count);
+
+		// A star counter shows the profile's total when it wakes and, while active, when told.
+		var stars = ProfileController<Profiles, Profile>.CurrentProfile.stars;
+		stars.MetricSet("00", 3);
+		stars.MetricSet("05", 2);
+		var counter = Inactive("counter").AddComponent<StarCounter>();
+		counter.stars = counter.starsShadow = new GameObject("stars").AddComponent<TextMesh>();
+		StarCounter.UpdateAllCounters();
+		Assert.Equal("", counter.stars.text);
+		counter.gameObject.SetActive(true);
+		Assert.Equal("5", counter.stars.text);
+		stars.MetricSet("59", 1);
+		StarCounter.UpdateAllCounters();
+		Assert.Equal("6", counter.stars.text);
+
+		var build = Inactive("build").AddComponent<BuildNumber>();
+		Set(build, "_label", build.GetComponent<UnityEngine.UI.Text>());
+		build.gameObject.SetActive(true);
+		Assert.Equal("Build #### EDITOR BUILD ###", build.GetComponent<UnityEngine.UI.Text>().text);
+
+		// Globes: the special light (x = 8) fades in from 1 s, the others from 1.5 s; then all flicker gently.
+		var camera = new GameObject("uiCamera").AddComponent<Camera>();
+		camera.transform.position = new Vector3(0, 0, -10);
+		var field = Inactive("globes");
+		field.AddComponent<BoxCollider>().size = new Vector3(20, 20, 0.1f);
+		var globes = field.AddComponent<Globes>();
+		globes.uiCamera = camera;
+		var lights = new List<MeshRenderer>();
+		for (int x = -4; x <= 8; x += 4)
+		{
+			var globe = new GameObject("globe").AddComponent<MeshRenderer>();
+			globe.transform.position = new Vector3(x, 0, 0);
+			globe.gameObject.AddComponent<SphereCollider>();
+			globe.sharedMaterial = new Material((Shader)null);
+			lights.Add(globe);
+		}
+		globes.renderers = lights.GetRange(0, 3);
+		globes.epic = lights.GetRange(3, 1);
+		field.SetActive(true);
+		System.Func<int, float> red = i => lights[i].sharedMaterial.color.r;
+		Wait(1.45f);
+		Assert.True(red(3) > 0.01f && red(3) < 0.99f && lights[0].sharedMaterial.color.a == 0);
+		Wait(1.6f);
+		Assert.All(new[] { 0, 1, 2, 3 }, i => Assert.InRange(red(i), 0.94f, 1f));
+
+		// A held touch on the middle light fades it in again, past full brightness.
+		Input.SetMousePosition(camera.WorldToScreenPoint(Vector3.zero));
+		Input.SetKey(KeyCode.Mouse0, true);
+		Wait(2 / 60f);
+		Input.SetKey(KeyCode.Mouse0, false);
+		float low = 1, high = 0;
+		for (int i = 0; i < 100; i++, Wait(1 / 60f))
+		{
+			low = Mathf.Min(low, red(1));
+			high = Mathf.Max(high, red(1));
+		}
+		Assert.InRange(low, 0f, 0.3f);
+		Assert.InRange(high, 1.3f, 1.5f);
+		Assert.InRange(red(0), 0.94f, 1f);
+		Assert.Empty(errors);
 	}
 
 	[Fact]

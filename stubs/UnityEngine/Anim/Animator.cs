@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator, its controllers and StateMachineBehaviour (UnityEngine): parameters kept by name,
-// and a state per clip that plays for the clip's placeholder length and sends its events, headless.
+// and a state per clip that plays for the clip's placeholder length and sends its events, headless; the behaviours
+// attached to a state get OnStateEnter when it starts and OnStateUpdate each frame while it runs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +32,7 @@ namespace UnityEngine
 		[SerializeField]
 		AnimationClip[] _clips = new AnimationClip[0];
 		public string defaultState;
+		readonly Dictionary<string, List<StateMachineBehaviour>> _behaviours = new Dictionary<string, List<StateMachineBehaviour>>();
 
 		public RuntimeAnimatorController()
 		{
@@ -42,6 +44,22 @@ namespace UnityEngine
 		}
 
 		public virtual AnimationClip[] animationClips { get { return (AnimationClip[])_clips.Clone(); } }
+
+		/// <summary>Host: attaches a behaviour to a state, as the controller asset does; each animator runs its own copy.</summary>
+		public void AddBehaviour(string state, StateMachineBehaviour behaviour)
+		{
+			if (!_behaviours.ContainsKey(state))
+				_behaviours[state] = new List<StateMachineBehaviour>();
+			_behaviours[state].Add(behaviour);
+		}
+
+		/// <summary>The behaviours of a state, found by name as its clip is.</summary>
+		internal virtual List<StateMachineBehaviour> BehavioursFor(string state)
+		{
+			List<StateMachineBehaviour> found;
+			return _behaviours.TryGetValue(state, out found) || _behaviours.TryGetValue(state.Substring(state.LastIndexOf('.') + 1), out found)
+				? found : new List<StateMachineBehaviour>();
+		}
 
 		internal virtual string EntryState { get { return defaultState; } }
 
@@ -88,6 +106,11 @@ namespace UnityEngine
 
 		internal override string EntryState { get { return _controller == null ? null : _controller.EntryState; } }
 
+		internal override List<StateMachineBehaviour> BehavioursFor(string state)
+		{
+			return _controller == null ? new List<StateMachineBehaviour>() : _controller.BehavioursFor(state);
+		}
+
 		internal override AnimationClip ClipFor(string state)
 		{
 			var original = _controller == null ? null : _controller.ClipFor(state);
@@ -111,7 +134,9 @@ namespace UnityEngine
 		[SerializeField]
 		RuntimeAnimatorController _controller;
 		readonly Dictionary<string, object> _parameters = new Dictionary<string, object>();
+		readonly Dictionary<StateMachineBehaviour, StateMachineBehaviour> _copies = new Dictionary<StateMachineBehaviour, StateMachineBehaviour>();
 		AnimationClip _clip;
+		string _state;
 		float _time;
 		int _plays;
 
@@ -170,9 +195,23 @@ namespace UnityEngine
 			if (clip == null)
 				return false;
 			_clip = clip;
+			_state = state;
 			_time = 0f;
 			_plays++;
+			foreach (var behaviour in Behaviours())
+				behaviour.OnStateEnter(this, new AnimatorStateInfo(), 0);
 			return true;
+		}
+
+		/// <summary>This animator's copies of the current state's behaviours.</summary>
+		IEnumerable<StateMachineBehaviour> Behaviours()
+		{
+			foreach (var shared in _controller.BehavioursFor(_state).ToArray())
+			{
+				if (!_copies.ContainsKey(shared))
+					_copies[shared] = Instantiate(shared);
+				yield return _copies[shared];
+			}
 		}
 
 		void OnEnable()
@@ -189,11 +228,13 @@ namespace UnityEngine
 		void Update()
 		{
 			float step = Time.deltaTime * speed;
-			if (_clip == null || step <= 0f)
-				return;
 			int plays = _plays;
-			if (!_clip.Advance(ref _time, step, _clip.isLooping, gameObject, () => _plays == plays && !destroyed && _clip != null) && _plays == plays)
+			if (_clip != null && step > 0f && !_clip.Advance(ref _time, step, _clip.isLooping, gameObject, () => _plays == plays && !destroyed && _clip != null) && _plays == plays)
 				_clip = null;
+			// A state entered this frame gets its first update on the next one.
+			if (_clip != null && _plays == plays)
+				foreach (var behaviour in Behaviours())
+					behaviour.OnStateUpdate(this, new AnimatorStateInfo(), 0);
 		}
 	}
 }

@@ -3,7 +3,7 @@ using System;
 
 namespace UnityEngine
 {
-	/// <summary>Holds the text and its look; no glyphs are laid out, so the MeshRenderer beside it has no bounds of its own.</summary>
+	/// <summary>Holds the text and its look; no glyphs are laid out, but the MeshRenderer beside it gets an estimate of the text's bounds.</summary>
 	[RequireComponent(typeof(MeshRenderer))]
 	public sealed class TextMesh : Component
 	{
@@ -20,6 +20,20 @@ namespace UnityEngine
 		public Font font { get { return _font; } set { _font = value; } }
 		public int fontSize { get { return _fontSize; } set { _fontSize = value; } }
 		public float characterSize { get { return _characterSize; } set { _characterSize = value; } }
+
+		/// <summary>
+		/// A plain estimate of the laid-out text from Unity's default upper-left anchor: a line is a tenth of the font
+		/// size (the font's own 16 when 0) times characterSize high, and each character advances half a line.
+		/// </summary>
+		internal bool LocalBounds(out Bounds local)
+		{
+			var lines = (_text ?? "").Split('\n');
+			float line = 0.1f * (_fontSize > 0 ? _fontSize : 16) * _characterSize, width = 0f;
+			foreach (var l in lines)
+				width = Mathf.Max(width, l.Length * line * 0.5f);
+			local = new Bounds(new Vector3(width / 2f, -lines.Length * line / 2f, 0f), new Vector3(width, lines.Length * line, 0f));
+			return width > 0f;
+		}
 	}
 
 	public sealed class Light : Behaviour

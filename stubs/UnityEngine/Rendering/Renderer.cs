@@ -104,5 +104,11 @@ namespace UnityEngine
 
 	public class MeshRenderer : Renderer
 	{
+		/// <summary>A text mesh's renderer draws its text.</summary>
+		internal override bool LocalBounds(out Bounds local)
+		{
+			var text = GetComponent<TextMesh>();
+			return text != null ? text.LocalBounds(out local) : base.LocalBounds(out local);
+		}
 	}
 }
