@@ -96,6 +96,12 @@ public static class Assets
 			_prefabs.Add(Designer.Model("Cursor", null).gameObject);
 			foreach (var effect in new[] { "preExclamation", "StarReveal", "CollectableLand", "WarpOut", "WarpIn" })
 				_prefabs.Add(Designer.Add<ParticleSystem>(effect).gameObject);
+			// The wisp's warp: a sound, and particles in the wisp's flare colour ("Flare", lower-cased by WispColor.OnValidate).
+			foreach (var warp in new[] { "WarpOut", "WarpIn" })
+			{
+				MainLevelAudio.Set(Prefab(warp).AddComponent<SoundFactorySpawner>(), "_audioName", "sfx" + warp);
+				Prefab(warp).AddComponent<WispColor>().type = "flare";
+			}
 		});
 	}
 
@@ -160,9 +166,11 @@ public static class Assets
 			{ "sfxSignOver", 0.3f }, { "sfxGirlAtHouse", 1.2f }, { "sfxGirlAtHouseNoFlowers", 1f }, { "flip", 0.3f },
 			{ "flipBack", 0.3f }, { "laugh", 1.5f }, { "genericTileLand", 0.3f }, { "sfxTileJump", 0.3f },
 			{ "sfxTileNudge", 0.4f }, { "sfxCollectFlower", 0.6f }, { "sfxCollectBerry", 0.6f }, { "sfxBushRemove", 0.8f },
-			{ "sfxObstacleRemove", 0.8f }, { "sfxDistractionRemove", 0.8f },
-			{ "MusicTrack01", 60f }, { "MusicTrack02", 60f }, { "MusicTrack03", 60f },
+			{ "sfxObstacleRemove", 0.8f }, { "sfxDistractionRemove", 0.8f }, { "sfxWarpOut", 0.5f }, { "sfxWarpIn", 0.5f },
+			{ "sfxForestAmbience", 20f }, { "MusicTrack01", 60f },
 		};
+		foreach (var music in MainLevelAudio.Music)
+			lengths.Add(music, 60f);
 		foreach (LevelData level in Levels)
 			if (!string.IsNullOrEmpty(level.completeSound) && !lengths.ContainsKey(level.completeSound))
 				lengths.Add(level.completeSound, 1.5f);

@@ -55,6 +55,15 @@ public static class MainLevel
 		var wisp = Designer.Add<Wisp>("Wisp");
 		wisp.gameObject.AddComponent<Light>();
 		wisp.colors = Colors;
+		wisp.defaultTarget = Designer.Make("WispMenuTarget").transform;
+		wisp.defaultTarget.position = wisp.transform.position = new Vector3(1.5f, 1.5f, -1.5f);
+		var customizeTarget = Designer.Make("WispCustomizeTarget").transform;
+		customizeTarget.position = new Vector3(-1f, 2f, -3f);
+		typeof(Wisp).GetField("_customizeTarget", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wisp, customizeTarget);
+		var trim = Designer.Model("trim", wisp.transform).gameObject.AddComponent<WispTrim>();
+		trim.colors = Colors;
+		trim.speed = 180f;
+		Designer.Model("spark", wisp.transform).gameObject.AddComponent<WispCrawl>();
 
 		var gesture = Designer.Add<BBGesture>("Gesture");
 
@@ -118,6 +127,7 @@ public static class MainLevel
 		Designer.Fill(dock.prototype, dock.prototype.transform);
 		customize.buttons.unlockableDock = dock;
 		Designer.Fill(controller, controller.transform, 1, "cursor", "bubbleCamera", "userTouchWidget", "userTouchParticleSource");
+		MainLevelAudio.Build(controller, canvas.transform);
 	}
 
 	static RadioButton Radio(string name, Transform parent, int options)

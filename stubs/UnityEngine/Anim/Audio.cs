@@ -192,6 +192,7 @@ namespace UnityEngine.Audio
 		public bool SetFloat(string name, float value)
 		{
 			_values[name] = value;
+			Debug.Log("Audio: mixer " + name + " = " + value + " dB");
 			return true;
 		}
 
