@@ -18,6 +18,7 @@ public static class Assets
 	public static void Load()
 	{
 		Resources.Register("GameLocalization", ScriptableObject.CreateInstance<GameLocalization>());
+		Languages.Load();
 		Resources.Register("UnlockManager", EngineLoop.CreateAsset<UnlockManager>(u => JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("UnlockManager").text, u)));
 		Resources.Register("versionInfo", ScriptableObject.CreateInstance<VersionInfo>());
 
@@ -147,6 +148,11 @@ public static class Assets
 			var canvas = Designer.Ui<Canvas>("Canvas", console.transform);
 			Set(console, "_canvas", canvas);
 			Designer.Fill(console, canvas.transform);
+			console.GetComponentInChildren<UnityEngine.UI.InputField>(true).onEndEdit.AddPersistentListener(console, "ExecuteCommand");
+			console.gameObject.AddComponent<Console>();
+			var screen = console.gameObject.AddComponent<ConsoleScreen>();
+			screen.canvas = canvas;
+			screen.output = console.GetComponentInChildren<UnityEngine.UI.Text>(true);
 			prefabs.Add(console.gameObject);
 
 			prefabs.Add(new GameObject("SteamManager", typeof(SteamManager)));

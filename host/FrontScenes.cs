@@ -58,6 +58,7 @@ public static class FrontScenes
 		Set(load, "_startPosition", new Vector3(0.1f, 0.1f, 0f));
 		Set(load, "_endPosition", new Vector3(0.9f, 0.1f, 0f));
 		Designer.Fill(load, canvas);
+		Languages.LoadScreen(canvas);
 	}
 
 	/// <summary>The credit roll; Back, Escape or the end of the thanks return to mainLevel.</summary>

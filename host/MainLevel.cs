@@ -128,6 +128,7 @@ public static class MainLevel
 		customize.buttons.unlockableDock = dock;
 		Designer.Fill(controller, controller.transform, 1, "cursor", "bubbleCamera", "userTouchWidget", "userTouchParticleSource");
 		MainLevelAudio.Build(controller, canvas.transform);
+		MainLevelSeasons.Build(Designer.Make("Scenery").transform);
 	}
 
 	static RadioButton Radio(string name, Transform parent, int options)

@@ -108,16 +108,18 @@ public class GameLocalization : ScriptableObject
 
                 // Strings from the derived language win over the base language.
                 Join(extendLocale);
-                // The base's load overwrote the name and code; the derived language keeps its own.
+                // The base's load overwrote the name, code, font and size; the derived language keeps its own.
                 fullname = extendLocale.fullname;
                 code = extendLocale.code;
+                font = extendLocale.font;
+                fontSize = extendLocale.fontSize;
             }
         }
 
         /// <summary>
-        /// Merges another locale's strings into this one. For a shared id only the text is
-        /// replaced, and the existing font size stays. Ids found only in the other locale are
-        /// appended.
+        /// Merges another locale's strings into this one. For a shared id the text and its list of
+        /// strings are replaced, and the existing font size stays. Ids found only in the other
+        /// locale are appended.
         /// </summary>
         public void Join(Locale join)
         {
@@ -129,6 +131,7 @@ public class GameLocalization : ScriptableObject
                     if (strings[i].id == langString.id)
                     {
                         strings[i].text = langString.text;
+                        strings[i].strings = langString.strings;
                         // Removing while enumerating is allowed here only because the loop breaks
                         // straight after.
                         langStrings.Remove(langString);

@@ -69,9 +69,11 @@ public abstract class EngineTest : IDisposable
 			Program.Execute(command);
 	}
 
-	/// <summary>Boots, replaces level 0 with a board of the given cells, and opens the main level.</summary>
+	/// <summary>Boots from the game's initial statics, replaces level 0 with a board of the given cells, and opens the main level.</summary>
 	protected static void MainMenu(params (int cell, string type)[] board)
 	{
+		foreach (var entry in _statics)
+			entry.field.SetValue(null, Copy(entry.value));
 		PlayerPrefs.SetString("Language", "en-GB");
 		var boot = new System.Action(() => { Scenes.Register(); EngineLoop.Boot(); });
 		boot();

@@ -1,6 +1,10 @@
-// Stand-in for Unity's UnityEvent and UnityAction (UnityEngine.Events): runtime listeners, invoked in order.
+// Stand-in for Unity's UnityEvent and UnityAction (UnityEngine.Events): persistent calls (a target and a method
+// name, kept with the event as the inspector keeps them, so Instantiate copies them onto the copy), then runtime
+// listeners, invoked in order.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -8,11 +12,53 @@ namespace UnityEngine.Events
 
 	public delegate void UnityAction<T0>(T0 arg0);
 
+	/// <summary>A listener wired in the inspector: the object and the name of its method the event calls.</summary>
+	[Serializable]
+	public class PersistentCall
+	{
+		public Object target;
+		public string methodName;
+	}
+
 	[Serializable]
 	public abstract class UnityEventBase
 	{
+		[SerializeField]
+		List<PersistentCall> _persistentCalls = new List<PersistentCall>();
 		[NonSerialized]
 		readonly List<Delegate> _calls = new List<Delegate>();
+
+		/// <summary>
+		/// Host-facing, not Unity API: wires target's method as a designer does in the inspector. The call is
+		/// serialized with the event, so a copy made by Instantiate calls the copy of a target inside the copied tree.
+		/// </summary>
+		public void AddPersistentListener(Object target, string methodName)
+		{
+			_persistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+		}
+
+		/// <summary>Each persistent call whose target is alive gets the event's arguments, as Unity's dynamic calls do.</summary>
+		protected void InvokePersistent(Type[] types, object[] args)
+		{
+			foreach (var call in _persistentCalls.ToArray())
+			{
+				if (call.target == null)
+					continue;
+				MethodInfo method = null;
+				for (var type = call.target.GetType(); method == null && type != null; type = type.BaseType)
+					method = type.GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, types, null);
+				if (method == null)
+					throw new MissingMethodException(call.target.GetType().Name, call.methodName);
+				try
+				{
+					method.Invoke(call.target, args);
+				}
+				catch (TargetInvocationException e)
+				{
+					ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+				}
+			}
+		}
 
 		protected void Add(Delegate call)
 		{
@@ -46,6 +92,7 @@ namespace UnityEngine.Events
 
 		public void Invoke()
 		{
+			InvokePersistent(Type.EmptyTypes, new object[0]);
 			foreach (UnityAction call in Calls())
 				call();
 		}
@@ -66,6 +113,7 @@ namespace UnityEngine.Events
 
 		public void Invoke(T0 arg0)
 		{
+			InvokePersistent(new[] { typeof(T0) }, new object[] { arg0 });
 			foreach (UnityAction<T0> call in Calls())
 				call(arg0);
 		}
