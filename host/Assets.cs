@@ -97,11 +97,11 @@ public static class Assets
 			_prefabs.Add(Designer.Model("Cursor", null).gameObject);
 			foreach (var effect in new[] { "preExclamation", "StarReveal", "CollectableLand", "WarpOut", "WarpIn" })
 				_prefabs.Add(Designer.Add<ParticleSystem>(effect).gameObject);
-			// The wisp's warp: a sound, and particles in the wisp's flare colour ("Flare", lower-cased by WispColor.OnValidate).
+			// The wisp's warp: a sound, and particles in the wisp's flare colour (WispColor's own "WispFlare").
 			foreach (var warp in new[] { "WarpOut", "WarpIn" })
 			{
 				MainLevelAudio.Set(Prefab(warp).AddComponent<SoundFactorySpawner>(), "_audioName", "sfx" + warp);
-				Prefab(warp).AddComponent<WispColor>().type = "flare";
+				Prefab(warp).AddComponent<WispColor>();
 			}
 		});
 	}

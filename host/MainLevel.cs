@@ -37,6 +37,9 @@ public static class MainLevel
 		look.mainCamera = camera;
 		look.lookAtTarget = lookAtTarget;
 		look.orbit = orbit;
+		// Kept for the arena, which takes the orbit camera from it; every camera state turns the
+		// camera itself, so it does not turn it to the target every frame.
+		look.enabled = false;
 
 		var uiCamera = Designer.Add<Camera>("UI Camera");
 		var canvas = Designer.Ui<Canvas>("Canvas", uiCamera.transform);
@@ -82,27 +85,15 @@ public static class MainLevel
 		controller.stateMainMenu.menuTransform = menuTransform;
 		controller.stateCustomize.menuTransform = menuTransform;
 		controller.statePlay.isInGame = true;
+		controller.stateHelpTile.isInGame = true;
 		controller.statePlay.cameraSpeed = 1f;
 
-		var levelSelect = controller.stateLevelSelect.buttons;
-		var page = Designer.Ui("LevelPage", canvas.transform);
-		for (int i = 0; i < LevelsPerPage; i++)
-			levelSelect.buttonLevelsPosition.Add(Designer.Ui("Level" + (i + 1), page));
-		levelSelect.prototype = LevelButton(page);
-		levelSelect.pips = Radio("pips", page, Assets.Levels.Count / LevelsPerPage);
-		controller.stateCustomize.buttons.customize = Radio("customize", canvas.transform, 4);
-		controller.stateCustomize.buttons.paintButtons = new PaintButton[controller.colors.Length];
-		for (int i = 0; i < controller.colors.Length; i++)
-		{
-			var paint = Designer.Ui<Image>("paint" + i, canvas.transform).gameObject.AddComponent<PaintButton>();
-			paint.index = i;
-			controller.stateCustomize.buttons.paintButtons[i] = paint;
-		}
 		controller.statePlay.buttons.flowers = new List<CollectableButton>();
 		for (int i = 0; i < 3; i++)
 			controller.statePlay.buttons.flowers.Add(Collectable("flower" + i, canvas.transform));
 		controller.statePlay.buttons.berry = Collectable("berry", canvas.transform);
 
+		var menuStates = new List<GameController.MenuState>();
 		foreach (var field in typeof(GameController).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 		{
 			var menuState = field.GetValue(controller) as GameController.MenuState;
@@ -111,27 +102,107 @@ public static class MainLevel
 			var menu = Designer.Ui(field.Name, canvas.transform);
 			menuState.menu = menu.gameObject;
 			menuState.playMusic = !menuState.isInGame;
-			var section = new GameController.MenuSection { position = new Vector3(0.5f, 0.5f), hiddenPosition = new Vector3(0.5f, -1f) };
-			typeof(GameController.MenuSection).GetField("anchor", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(section, Designer.Ui("section", menu));
-			menuState.menuSections.Add(section);
-			Designer.Fill(menuState, section.Anchor, 4, "wispCamera", "unlockableDock");
+			Section(menuState, "section", new Vector3(0.5f, 0.5f), 0f);
+			menuStates.Add(menuState);
 		}
-		var customize = controller.stateCustomize;
-		customize.colorsAnchor = customize.menuSections[0].Anchor;
-		var dock = Designer.Ui<UnlockableDock>("unlockableDock", customize.colorsAnchor);
+		LevelSelect(controller.stateLevelSelect);
+		Customize(controller.stateCustomize, controller.colors.Length);
+		Options(controller.stateOptions.menuSections[0].Anchor);
+		camera.gameObject.AddComponent<Widescreen>();
+		foreach (var menuState in menuStates)
+			Designer.Fill(menuState, menuState.menuSections[0].Anchor, 4, "wispCamera", "unlockableDock");
+		// A swipe to the left turns to the next page of the level select, to the right the previous one.
+		gesture.swipeArcSets.Add(new BBGesture.BBGestureArcSet
+		{
+			name = "LeftRight",
+			offset = 90f,
+			swipeArcs = new List<BBGesture.BBGestureArc> { new BBGesture.BBGestureArc { name = "Right", weight = 1f }, new BBGesture.BBGestureArc { name = "Left", weight = 1f } }
+		});
+		HelpBubbles();
+		Designer.Fill(controller, controller.transform, 1, "cursor", "bubbleCamera", "userTouchWidget", "userTouchParticleSource");
+		MainLevelAudio.Build(controller, canvas.transform);
+		MainLevelSeasons.Build(Designer.Make("Scenery").transform);
+	}
+
+	/// <summary>A menu section: an anchor under the state's menu that slides in from below to position.</summary>
+	static RectTransform Section(GameController.MenuState menuState, string name, Vector3 position, float enterDelay)
+	{
+		var section = new GameController.MenuSection { position = position, hiddenPosition = new Vector3(position.x, -1f), enterDelay = enterDelay };
+		var anchor = Designer.Ui(name, menuState.menu.transform);
+		typeof(GameController.MenuSection).GetField("anchor", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(section, anchor);
+		menuState.menuSections.Add(section);
+		return anchor;
+	}
+
+	/// <summary>A panel of level slots that slides sideways between pages, with a pip per page.</summary>
+	static void LevelSelect(GameController.LevelSelectState levelSelect)
+	{
+		var panel = Designer.Ui("levelPanel", levelSelect.menuSections[0].Anchor);
+		levelSelect.levelPanel = panel.gameObject;
+		levelSelect.levelButtonBase = panel.gameObject;
+		levelSelect.leftPosition = new Vector3(-Screen.width, 0f, 0f);
+		levelSelect.rightPosition = new Vector3(Screen.width, 0f, 0f);
+		for (int i = 0; i < LevelsPerPage; i++)
+			levelSelect.buttons.buttonLevelsPosition.Add(Designer.Ui("slot" + (i + 1), panel));
+		levelSelect.buttons.prototype = LevelButton(panel);
+		levelSelect.buttons.pips = Radio(levelSelect.menuSections[0].Anchor, "pips", Assets.Levels.Count / LevelsPerPage);
+	}
+
+	/// <summary>
+	/// Tabs for theme, wing, flare and trail (customize0..3) over the dock of unlocks; the swatches sit in a
+	/// section of their own (colorsAnchor), which the theme tab slides away.
+	/// </summary>
+	static void Customize(GameController.CustomizeState customize, int colors)
+	{
+		var main = customize.menuSections[0].Anchor;
+		customize.buttons.customize = Radio(main, "customize", 4);
+		customize.colorsAnchor = Section(customize, "colors", new Vector3(0.5f, 0.2f), 0.1f);
+		customize.buttons.paintButtons = new PaintButton[colors];
+		for (int i = 0; i < colors; i++)
+		{
+			var paint = Designer.Ui<Image>("paint" + i, customize.colorsAnchor).gameObject.AddComponent<PaintButton>();
+			paint.index = i;
+			customize.buttons.paintButtons[i] = paint;
+		}
+		customize.unlockAnchor = Designer.Ui("unlockAnchor", main);
+		var dock = Designer.Ui<UnlockableDock>("unlockableDock", customize.unlockAnchor);
+		dock.unlockType = Unlockable.Theme;
 		dock.dragArea = dock.gameObject.AddComponent<ScrollRect>();
 		dock.prototype = Designer.Ui<Image>("UnlockButton", dock.transform).gameObject.AddComponent<UnlockButton>();
 		dock.prototype.dock = dock;
 		dock.prototype.toggle = dock.prototype.gameObject.AddComponent<Toggle>();
 		Designer.Fill(dock.prototype, dock.prototype.transform);
 		customize.buttons.unlockableDock = dock;
-		Designer.Fill(controller, controller.transform, 1, "cursor", "bubbleCamera", "userTouchWidget", "userTouchParticleSource");
-		MainLevelAudio.Build(controller, canvas.transform);
-		MainLevelSeasons.Build(Designer.Make("Scenery").transform);
 	}
 
-	static RadioButton Radio(string name, Transform parent, int options)
+	/// <summary>The options' fullscreen and widescreen toggles.</summary>
+	static void Options(Transform section)
+	{
+		var fullscreen = Designer.Ui<Toggle>("fullscreenToggle", section);
+		fullscreen.gameObject.AddComponent<FullscreenToggle>().toggleButton = fullscreen;
+		Designer.Ui<Toggle>("widescreenToggle", section).gameObject.AddComponent<WidescreenToggle>();
+	}
+
+	/// <summary>
+	/// The levels with a Help sign get a help manager: a bubble over the sign with the level's
+	/// help text until the first move.
+	/// </summary>
+	static void HelpBubbles()
+	{
+		foreach (LevelData level in Assets.Levels)
+		{
+			int sign = System.Array.FindIndex(level.tiles, t => t.tileType == "Help");
+			if (sign < 0 || level.helpManager != null)
+				continue;
+			EngineLoop.CreateAssets(() =>
+			{
+				level.helpManager = Designer.Add<HelpManager>("HelpManager");
+				level.helpManager.helpStrings = new[] { new HelpManager.HelpString { position = LevelData.GetTilePosition(sign), textStringId = level.helpStringId } };
+			});
+		}
+	}
+
+	static RadioButton Radio(Transform parent, string name, int options)
 	{
 		var radio = Designer.Ui<RadioButton>(name, parent);
 		for (int i = 0; i < options; i++)
@@ -143,6 +214,7 @@ public static class MainLevel
 	{
 		var button = Designer.Ui<Image>("LevelButton", parent).gameObject.AddComponent<LevelSelectButton>();
 		Designer.Fill(button, button.transform, 3);
+		button.gameObject.AddComponent<LevelName>();
 		return button;
 	}
 
@@ -152,5 +224,14 @@ public static class MainLevel
 		Designer.Fill(button, button.transform);
 		Designer.Make("particles", button.baseGraphic.transform).AddComponent<ParticleSystem>();
 		return button;
+	}
+
+	/// <summary>Host aid for the `click` command: a level button takes the number it shows as its name, level1 for the first level.</summary>
+	class LevelName : MonoBehaviour
+	{
+		void Update()
+		{
+			name = "level" + GetComponent<LevelSelectButton>().label.text;
+		}
 	}
 }

@@ -79,6 +79,17 @@ public static class Program
 				Input.SetMousePosition(Camera.main.WorldToScreenPoint(cell));
 				Press(KeyCode.Mouse0);
 				return true;
+			case "swipe":
+				// A quick drag from the screen's centre across half its width, to the left or the right.
+				var centre = new Vector3(Screen.width * 0.5f, Screen.height * 0.5f, 0f);
+				Input.SetMousePosition(centre);
+				Input.SetKey(KeyCode.Mouse0, true);
+				EngineLoop.Step(FrameTime);
+				Input.SetMousePosition(centre + new Vector3(argument == "left" ? -centre.x : centre.x, 0f, 0f));
+				EngineLoop.Step(FrameTime);
+				Input.SetKey(KeyCode.Mouse0, false);
+				EngineLoop.Step(FrameTime);
+				return true;
 			case "quit":
 				return false;
 		}

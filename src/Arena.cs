@@ -447,7 +447,7 @@ public class Arena : MonoBehaviour
 		// Each call takes a new licence, and an older build sees the mismatch and stops. The check
 		// here runs before any yield, so it always passes.
 		int license = ++createLevelLicense;
-		if (null != _replay) { _replay.Clear(); }
+		_replay = new List<int>();
 
         Debug.Log("Create Level");
 
@@ -1467,7 +1467,7 @@ public class Arena : MonoBehaviour
 		{
 			MoveTile();
 		}
-		else if (queue == null || queue.Count == 0)
+		else if (queue != null && queue.Count == 0)
 		{
 			if (replaying)
 			{

@@ -249,7 +249,7 @@ public class Profile : ProfileData
 		// Backing fields are set directly so loading does not call Profiles.SaveCurrentProfile.
 		_lastLevel = LoadInt (obj, "lastLevel", 0);
 
-		List<string> stringReplays = LoadStringData (obj, "saves");
+		List<string> stringReplays = LoadStringData (obj, "replay");
 		replays = stringReplays.ConvertAll<Replay> ((string r) => { return new Replay(r); });
 
 		_currentLevelPage = LoadInt (obj, "currentLevelPage", 0);

@@ -45,7 +45,7 @@ public class UnlockButton : MonoBehaviour
 
 	private void OnDisable()
 	{
-		Messenger.AddListener<MessageCustomizeSprite>(HandleCustomizeSprite, 0);
+		Messenger.RemoveListener<MessageCustomizeSprite>(HandleCustomizeSprite);
 	}
 
 	private void HandleCustomizeSprite(MessageCustomizeSprite message)

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 public class WispColor : MonoBehaviour, ISpawnable {
-	public string type = "Flare";
+	public string type = "WispFlare";
 
 	public void OnSpawn(){
 		ParticleSystem[] particles = GetComponentsInChildren<ParticleSystem>(true);
@@ -13,11 +13,5 @@ public class WispColor : MonoBehaviour, ISpawnable {
 	}
 
 	public void OnRecycle(){
-	}
-
-	void OnValidate(){
-		// Lower-cased because the profile keys used elsewhere, such as "flare" and "wing", are
-		// lower case.
-		type = type.ToLower();
 	}
 }

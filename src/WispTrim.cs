@@ -24,7 +24,7 @@ public class WispTrim : MonoBehaviour {
 	public void UpdateColor(){
 		// Reads the wing colour every frame, so trims follow profile changes without a
 		// notification.
-		ColorIndex = ProfileController<Profiles, Profile>.CurrentProfile.spriteColors.MetricGet("wing" );
+		ColorIndex = ProfileController<Profiles, Profile>.CurrentProfile.spriteColors.MetricGet("WispWing" );
 	}
 
 	void Update () {

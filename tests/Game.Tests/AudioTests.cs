@@ -94,8 +94,8 @@ public class AudioTests : EngineTest
 		Assert.Same(Tile("Sprite").graphic.transform, wisp.target);
 		Assert.Equal(wisp.target.position, wisp.wispTransform.position);
 
-		// The warp's particles take the flare colour WispColor reads from the profile ("flare").
-		ProfileController<Profiles, Profile>.CurrentProfile.spriteColors.MetricSet("flare", 3);
+		// The warp's particles take the flare colour WispColor reads from the profile ("WispFlare").
+		ProfileController<Profiles, Profile>.CurrentProfile.spriteColors.MetricSet("WispFlare", 3);
 		Run("key Escape", "wait 2", "click buttonCustomize", "wait 1");
 		Assert.Equal("WispCustomizeTarget", wisp.target.name);
 		Assert.Equal(wisp.target.position, wisp.wispTransform.position);

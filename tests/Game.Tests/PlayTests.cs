@@ -51,14 +51,17 @@ public class PlayTests : EngineTest
 		Assert.Equal(27, Cell(Tile("Girl")));
 		Assert.Equal(Tile("Girl").transform.position, Tile("Girl").graphic.transform.position);
 
-		// A beast may not move next to a campfire.
+		// A beast may not move next to a campfire. Each board starts without the last one's saved
+		// moves, which would otherwise be offered for resuming.
 		EngineLoop.Reset();
+		PlayerPrefs.DeleteKey("Profile00");
 		MainMenu((26, "Wolf"), (27, "Sprite"), (28, "CampFire"), (0, "Girl"), (7, "Cottage"));
 		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
 		Assert.Equal(26, Cell(Tile("Wolf")));
 
 		// A woodcutter clears the obstacle beside him, and an uncollected berry bush is lost.
 		EngineLoop.Reset();
+		PlayerPrefs.DeleteKey("Profile00");
 		MainMenu((26, "WoodCutter"), (27, "Sprite"), (28, "BerryBush"), (0, "Girl"), (7, "Cottage"));
 		Run("click buttonStart", "wait 2", "tile 26", "wait 1");
 		Assert.Equal("removed", Tile("BerryBush").state);
@@ -66,6 +69,7 @@ public class PlayTests : EngineTest
 
 		// At the cottage with a flower still uncollected, the level is not won.
 		EngineLoop.Reset();
+		PlayerPrefs.DeleteKey("Profile00");
 		MainMenu((26, "Girl"), (27, "Sprite"), (28, "Cottage"), (0, "Flowers"));
 		Run("click buttonStart", "wait 2", "tile 26", "wait 5");
 		Assert.Equal(27, Cell(Tile("Girl")));

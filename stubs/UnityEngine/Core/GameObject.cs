@@ -282,11 +282,11 @@ namespace UnityEngine
 				child.gameObject.DestroyNow();
 			foreach (var component in components.ToList())
 				EngineLoop.ComponentDestroyed(component, wasActive);
-			if (_transform.parent != null)
-				_transform.SetParent(null, false);
 			destroyed = true;
 			foreach (var component in components)
 				component.destroyed = true;
+			if (_transform.parent != null)
+				_transform.SetParent(null, false);
 			EngineLoop.Unregister(this);
 		}
 	}
