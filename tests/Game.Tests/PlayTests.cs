@@ -76,4 +76,18 @@ public class PlayTests : EngineTest
 		Assert.False(Arena.Instance.GameOver);
 		Assert.Empty(errors);
 	}
+
+	[Fact]
+	public void ARightClickRecentresTheCameraOnATileAndResetCameraReturnsIt()
+	{
+		MainMenu((26, "Girl"), (27, "Sprite"), (0, "Cottage"));
+		Run("click buttonStart", "wait 2");
+		var focus = GameController.Instance.lookAtTarget.position;
+
+		Run("tile 0", "wait 1", "key Mouse1", "wait 1");
+		Assert.Equal(Tile("Cottage").transform.position, GameController.Instance.lookAtTarget.position);
+
+		Run("key C", "wait 1");
+		Assert.Equal(focus, GameController.Instance.lookAtTarget.position);
+	}
 }

@@ -134,9 +134,11 @@ namespace UnityEngine
 			return buttonName == "Fire1" && (GetKeyDown(KeyCode.LeftControl) || GetKeyDown(KeyCode.Mouse0));
 		}
 
+		/// <summary>The game's own "Reset Camera" button is bound to C.</summary>
 		public static bool GetButtonUp(string buttonName)
 		{
-			return buttonName == "Fire1" && (GetKeyUp(KeyCode.LeftControl) || GetKeyUp(KeyCode.Mouse0));
+			return buttonName == "Fire1" ? GetKeyUp(KeyCode.LeftControl) || GetKeyUp(KeyCode.Mouse0)
+				: buttonName == "Reset Camera" && GetKeyUp(KeyCode.C);
 		}
 
 		public static string[] GetJoystickNames()
