@@ -100,7 +100,7 @@ public static class Assets
 			// The wisp's warp: a sound, and particles in the wisp's flare colour (WispColor's own "WispFlare").
 			foreach (var warp in new[] { "WarpOut", "WarpIn" })
 			{
-				MainLevelAudio.Set(Prefab(warp).AddComponent<SoundFactorySpawner>(), "_audioName", "sfx" + warp);
+				Designer.Set(Prefab(warp).AddComponent<SoundFactorySpawner>(), "_audioName", "sfx" + warp);
 				Prefab(warp).AddComponent<WispColor>();
 			}
 		});
@@ -141,12 +141,12 @@ public static class Assets
 			prefabs.Add(sprites.gameObject);
 
 			var profiles = new GameObject("Profiles").AddComponent<Profiles>();
-			Set(profiles, "_levelSet", Levels);
+			Designer.Set(profiles, "_levelSet", Levels);
 			prefabs.Add(profiles.gameObject);
 
 			var console = new GameObject("DevConsole").AddComponent<DevConsole>();
 			var canvas = Designer.Ui<Canvas>("Canvas", console.transform);
-			Set(console, "_canvas", canvas);
+			Designer.Set(console, "_canvas", canvas);
 			Designer.Fill(console, canvas.transform);
 			console.GetComponentInChildren<UnityEngine.UI.InputField>(true).onEndEdit.AddPersistentListener(console, "ExecuteCommand");
 			console.gameObject.AddComponent<Console>();
@@ -237,8 +237,8 @@ public static class Assets
 		cottage.knockAnimation = cottage.knockAxis.gameObject.AddComponent<Animator>();
 		cottage.knockAnimation.runtimeAnimatorController = new RuntimeAnimatorController(Designer.Clip("Knock", 1f, "KnockEnd"));
 		var knockEnd = cottage.knockAxis.gameObject.AddComponent<DoorKnockEnd>();
-		Set(knockEnd, "_cottage", cottage);
-		Set(knockEnd, "_axis", cottage.knockAxis);
+		Designer.Set(knockEnd, "_cottage", cottage);
+		Designer.Set(knockEnd, "_axis", cottage.knockAxis);
 		return cottage;
 	}
 
@@ -283,7 +283,7 @@ public static class Assets
 	static HexDistraction Distraction(string type)
 	{
 		var distraction = Tile<HexDistraction>(type);
-		Set(distraction, "_localDistractionObject", Designer.Model("distraction", distraction.graphic.transform).gameObject);
+		Designer.Set(distraction, "_localDistractionObject", Designer.Model("distraction", distraction.graphic.transform).gameObject);
 		distraction.removeSound = "sfxDistractionRemove";
 		Designer.Fill(distraction, distraction.graphic.transform, 3);
 		return distraction;
@@ -316,10 +316,5 @@ public static class Assets
 		if (particles)
 			Designer.Add<ParticleSystem>("particles", part.transform);
 		return part.transform;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

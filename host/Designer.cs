@@ -24,6 +24,12 @@ public static class Designer
 		return Make(name, parent).AddComponent<T>();
 	}
 
+	/// <summary>Sets a serialized field the inspector shows but the code keeps private.</summary>
+	public static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
 	/// <summary>A UI element: a RectTransform that fills its parent.</summary>
 	public static RectTransform Ui(string name, Transform parent)
 	{

@@ -47,16 +47,16 @@ public static class FrontScenes
 		var picker = Designer.Ui<RawImage>("LanguagePicker", canvas).gameObject.AddComponent<LanguagePicker>();
 		var prototype = Designer.Button("language", picker.transform).gameObject.AddComponent<LanguageButton>();
 		prototype.gameObject.AddComponent<LocaleName>();
-		Set(prototype, "_languageName", prototype.GetComponentInChildren<Text>());
-		Set(picker, "_prototype", prototype);
+		Designer.Set(prototype, "_languageName", prototype.GetComponentInChildren<Text>());
+		Designer.Set(picker, "_prototype", prototype);
 		picker.gameObject.SetActive(false);
 		var load = Designer.Add<LoadScreen>("LoadScreen");
-		Set(load, "_wisp", wisp);
-		Set(load, "_wispCamera", camera);
-		Set(load, "_languagePicker", picker);
-		Set(load, "_loadTime", 3f);
-		Set(load, "_startPosition", new Vector3(0.1f, 0.1f, 0f));
-		Set(load, "_endPosition", new Vector3(0.9f, 0.1f, 0f));
+		Designer.Set(load, "_wisp", wisp);
+		Designer.Set(load, "_wispCamera", camera);
+		Designer.Set(load, "_languagePicker", picker);
+		Designer.Set(load, "_loadTime", 3f);
+		Designer.Set(load, "_startPosition", new Vector3(0.1f, 0.1f, 0f));
+		Designer.Set(load, "_endPosition", new Vector3(0.9f, 0.1f, 0f));
 		Designer.Fill(load, canvas);
 		Languages.LoadScreen(canvas);
 	}
@@ -125,11 +125,6 @@ public static class FrontScenes
 		camera.tag = "MainCamera";
 		camera.gameObject.AddComponent<AudioListener>();
 		return camera;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	/// <summary>Host aid for the `click` command: a language button clone takes its locale's code as its name.</summary>

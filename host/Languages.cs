@@ -21,11 +21,11 @@ public static class Languages
 	/// </summary>
 	public static void LoadScreen(Transform canvas)
 	{
-		Set(canvas.gameObject.AddComponent<I18nController>(), "_font", Resources.Load<Font>("fonts/Ashcan BB"));
+		Designer.Set(canvas.gameObject.AddComponent<I18nController>(), "_font", Resources.Load<Font>("fonts/Ashcan BB"));
 		foreach (var button in canvas.GetComponentsInChildren<LanguageButton>(true))
 			button.GetComponentInChildren<Text>(true).tag = "Invariant";
 		var flag = Designer.Ui<Image>("flag", canvas).gameObject.AddComponent<LanguageFlag>();
-		Set(canvas.gameObject.AddComponent<LanguageHider>(), "_hideObjects", new List<GameObject> { flag.gameObject });
+		Designer.Set(canvas.gameObject.AddComponent<LanguageHider>(), "_hideObjects", new List<GameObject> { flag.gameObject });
 	}
 
 	/// <summary>A 3D label showing the string stringId in the current language's font and size.</summary>
@@ -37,10 +37,5 @@ public static class Languages
 		label.AddComponent<LocalizedTextMesh>().stringId = stringId;
 		label.AddComponent<LocalizedFontSwitcher>();
 		return text;
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

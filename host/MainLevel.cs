@@ -45,7 +45,7 @@ public static class MainLevel
 		var canvas = Designer.Ui<Canvas>("Canvas", uiCamera.transform);
 
 		var arena = Designer.Add<Arena>("Arena");
-		typeof(Arena).GetField("_levelSet", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(arena, Assets.Levels);
+		Designer.Set(arena, "_levelSet", Assets.Levels);
 		arena.gameCamera = camera;
 		arena.mat = Designer.Model("mat", arena.transform);
 		arena.back = Designer.Model("back", arena.transform);
@@ -62,7 +62,7 @@ public static class MainLevel
 		wisp.defaultTarget.position = wisp.transform.position = new Vector3(1.5f, 1.5f, -1.5f);
 		var customizeTarget = Designer.Make("WispCustomizeTarget").transform;
 		customizeTarget.position = new Vector3(-1f, 2f, -3f);
-		typeof(Wisp).GetField("_customizeTarget", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(wisp, customizeTarget);
+		Designer.Set(wisp, "_customizeTarget", customizeTarget);
 		var trim = Designer.Model("trim", wisp.transform).gameObject.AddComponent<WispTrim>();
 		trim.colors = Colors;
 		trim.speed = 180f;
@@ -129,7 +129,7 @@ public static class MainLevel
 	{
 		var section = new GameController.MenuSection { position = position, hiddenPosition = new Vector3(position.x, -1f), enterDelay = enterDelay };
 		var anchor = Designer.Ui(name, menuState.menu.transform);
-		typeof(GameController.MenuSection).GetField("anchor", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(section, anchor);
+		Designer.Set(section, "anchor", anchor);
 		menuState.menuSections.Add(section);
 		return anchor;
 	}

@@ -35,7 +35,7 @@ public static class MainLevelAudio
 	public static void Build(GameController controller, Transform canvas)
 	{
 		Mixer = new AudioMixer { name = "MainMixer" };
-		Set(Designer.Add<AudioManager>("AudioManager"), "channels", Channels
+		Designer.Set(Designer.Add<AudioManager>("AudioManager"), "channels", Channels
 			.Select(c => new AudioManager.AudioChannel { audioMixer = Mixer, parameter = c.parameter, defaultValue = c.volume }).ToList());
 
 		// Adding MusicManager in the editor runs its Reset: a track per tile type.
@@ -53,11 +53,11 @@ public static class MainLevelAudio
 		foreach (var channel in Channels)
 		{
 			var slider = Designer.Ui<Slider>(channel.parameter + "Slider", options).gameObject.AddComponent<AudioMixerVolumeSlider>();
-			Set(slider, "_minRange", 0f);
-			Set(slider, "_maxRange", 1f);
-			Set(slider, "_default", channel.volume);
-			Set(slider, "_audioMixer", Mixer);
-			Set(slider, "_parameter", channel.parameter);
+			Designer.Set(slider, "_minRange", 0f);
+			Designer.Set(slider, "_maxRange", 1f);
+			Designer.Set(slider, "_default", channel.volume);
+			Designer.Set(slider, "_audioMixer", Mixer);
+			Designer.Set(slider, "_parameter", channel.parameter);
 		}
 
 		foreach (var button in canvas.GetComponentsInChildren<Button>(true))
@@ -68,12 +68,12 @@ public static class MainLevelAudio
 
 		// The forest fades in while the play menu is up and fades out, then is dropped, when it goes.
 		var ambience = Designer.Add<SoundFactorySpawner>("Ambience", controller.statePlay.menu.transform);
-		Set(ambience, "_audioName", "sfxForestAmbience");
-		Set(ambience, "_spawnType", SoundFactorySpawnType.OnEnable);
-		Set(ambience, "_volume", 0f);
-		Set(ambience, "_parentToThis", false);
-		Set(ambience, "_positionToThis", false);
-		Set(ambience, "_playLoop", true);
+		Designer.Set(ambience, "_audioName", "sfxForestAmbience");
+		Designer.Set(ambience, "_spawnType", SoundFactorySpawnType.OnEnable);
+		Designer.Set(ambience, "_volume", 0f);
+		Designer.Set(ambience, "_parentToThis", false);
+		Designer.Set(ambience, "_positionToThis", false);
+		Designer.Set(ambience, "_playLoop", true);
 		Fade(ambience, "_startFade", 2f, 1f, SoundFactorySilenceBehaviour.Pause);
 		Fade(ambience, "_disableFade", 1f, 0f, SoundFactorySilenceBehaviour.Destroy);
 
@@ -83,28 +83,23 @@ public static class MainLevelAudio
 		hum.clip = AudioClip.Create("sfxWispHum", 2 * 44100, 1, 44100, false);
 		hum.loop = true;
 		var movement = wisp.AddComponent<MovementAudio>();
-		Set(movement, "source", hum);
-		Set(movement, "minSpeed", 0f);
-		Set(movement, "maxSpeed", 10f);
-		Set(movement, "minPitch", 0.8f);
-		Set(movement, "maxPitch", 1.6f);
-		Set(movement, "minVolume", 0.2f);
-		Set(movement, "pitchCurve", AnimationCurve.Linear(0f, 0.8f, 10f, 1.6f));
-		Set(movement, "volumeCurve", AnimationCurve.Linear(0f, 0.2f, 10f, 1f));
+		Designer.Set(movement, "source", hum);
+		Designer.Set(movement, "minSpeed", 0f);
+		Designer.Set(movement, "maxSpeed", 10f);
+		Designer.Set(movement, "minPitch", 0.8f);
+		Designer.Set(movement, "maxPitch", 1.6f);
+		Designer.Set(movement, "minVolume", 0.2f);
+		Designer.Set(movement, "pitchCurve", AnimationCurve.Linear(0f, 0.8f, 10f, 1.6f));
+		Designer.Set(movement, "volumeCurve", AnimationCurve.Linear(0f, 0.2f, 10f, 1f));
 	}
 
 	/// <summary>Sets the spawner's fade: to volume over seconds, then the silence behaviour if it reached 0.</summary>
 	public static void Fade(SoundFactorySpawner spawner, string field, float seconds, float volume, SoundFactorySilenceBehaviour silence)
 	{
 		var fade = new SoundFactorySpawner.FadeSettings();
-		Set(fade, "fadeTime", seconds);
-		Set(fade, "fadeToVolume", volume);
-		Set(fade, "silenceBehaviour", silence);
-		Set(spawner, field, fade);
-	}
-
-	public static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+		Designer.Set(fade, "fadeTime", seconds);
+		Designer.Set(fade, "fadeToVolume", volume);
+		Designer.Set(fade, "silenceBehaviour", silence);
+		Designer.Set(spawner, field, fade);
 	}
 }

@@ -24,12 +24,12 @@ public static class MainLevelSeasons
 
 		var glow = Designer.Add<bbFlare>("sunGlow", root);
 		var blob = new bbFlare.FlareBlob { materials = new[] { new Material((Shader)null) { name = "glow" } } };
-		typeof(bbFlare.FlareBlob).GetField("_name", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(blob, "sun");
+		Designer.Set(blob, "_name", "sun");
 		glow.blobs.Add(blob);
 		var seasonalFlare = glow.gameObject.AddComponent<SeasonalFlare>();
-		Set(seasonalFlare, "flare", glow);
-		Set(seasonalFlare, "defaultBlob", new SeasonalFlare.EnabledBlob { blobName = "sun", enabled = true });
-		Set(seasonalFlare, "seasonalBlobs", new[] { Arena.Season.Winter, Arena.Season.Christmas, Arena.Season.Halloween }
+		Designer.Set(seasonalFlare, "flare", glow);
+		Designer.Set(seasonalFlare, "defaultBlob", new SeasonalFlare.EnabledBlob { blobName = "sun", enabled = true });
+		Designer.Set(seasonalFlare, "seasonalBlobs", new[] { Arena.Season.Winter, Arena.Season.Christmas, Arena.Season.Halloween }
 			.Select(s => new SeasonalFlare.SeasonableBlob { season = s, blobName = "sun", enabled = false }).ToList());
 
 		Designer.Add<ReflectionProbe>("reflectionProbe", root);
@@ -144,10 +144,5 @@ public static class MainLevelSeasons
 	static SeasonValueLight LightValue(Color color, float intensity, params Arena.Season[] seasons)
 	{
 		return new SeasonValueLight { color = color, intensity = intensity, seasons = seasons.ToList() };
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 }

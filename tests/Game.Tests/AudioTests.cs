@@ -179,8 +179,8 @@ public class AudioTests : EngineTest
 			var go = new GameObject(s.Item2);
 			go.SetActive(false);
 			var spawner = go.AddComponent<SoundFactorySpawner>();
-			MainLevelAudio.Set(spawner, "_spawnType", s.Item1);
-			MainLevelAudio.Set(spawner, "_audioName", s.Item2);
+			Designer.Set(spawner, "_spawnType", s.Item1);
+			Designer.Set(spawner, "_audioName", s.Item2);
 			go.SetActive(true);
 			return go;
 		}).ToList();
@@ -203,7 +203,7 @@ public class AudioTests : EngineTest
 		var movement = mover.AddComponent<MovementAudio>();
 		foreach (var field in typeof(MovementAudio).GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(f => f.IsDefined(typeof(SerializeField))))
 			field.SetValue(movement, field.GetValue(Wisp.instance.GetComponent<MovementAudio>()));
-		MainLevelAudio.Set(movement, "source", mover.AddComponent<AudioSource>());
+		Designer.Set(movement, "source", mover.AddComponent<AudioSource>());
 		mover.SetActive(true);
 		for (int i = 0; i < 5; i++)
 		{
