@@ -80,12 +80,9 @@ public class BBDecalCylinder : BBDecalBase
 
 	}
 
-	/// <summary>
-	/// Scales uniformly by radius, so the bounds depth is radius rather than length.
-	/// </summary>
 	Vector3 Scale(Vector3 value)
 	{
-		return value * radius;
+		return Vector3.Scale(new Vector3(radius * 2, radius * 2, length), value);
 	}
 
 	public override void CalculateLocalDecal()

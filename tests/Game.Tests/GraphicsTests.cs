@@ -114,6 +114,16 @@ public class GraphicsTests : EngineTest
 		receiver.enabled = false;
 		Assert.DoesNotContain(receiver, BBDecalReceiver.Receivers);
 
+		// A cylinder decal's bounds hold its clip box (|x|, |y| <= radius, z 0..length).
+		var cylinder = new GameObject("cylinder").AddComponent<BBDecalCylinder>();
+		Set(cylinder, "_length", 3f);
+		var edgeGo = new GameObject("edge");
+		edgeGo.transform.position = new Vector3(0.8f, 0, 2.5f);
+		edgeGo.transform.localScale = Vector3.one * 0.05f;
+		edgeGo.AddComponent<MeshFilter>().sharedMesh = Quad(0);
+		edgeGo.AddComponent<MeshRenderer>();
+		Assert.True(edgeGo.AddComponent<BBDecalReceiver>().Test(cylinder));
+
 		// A lightmapped decal is drawn by a fragment carrying the receiver's lightmap.
 		receiverRenderer.lightmapIndex = 2;
 		Set(decal, "useLightmap", true);
