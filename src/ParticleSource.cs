@@ -459,7 +459,8 @@ public class ParticleSource : MonoBehaviour
         // particles yield 5 positions.
         while(step <= 1.0f)
         {
-          Spawn(_localPosition - _deltaPosition * step);
+          Vector3 position = _localPosition + _deltaPosition * step;
+          Spawn(system.simulationSpace == ParticleSystemSimulationSpace.Local ? systemTransform.TransformPoint(position) : position);
           step += inc;
         }
       }
