@@ -820,7 +820,10 @@ public class GraphicsTests : EngineTest
 		// Rings of ceil(circumference / density) probes (3..16), one per height step, plus the axis ends.
 		var cylinder = new GameObject("cylinder").AddComponent<ProbeCylinder>();
 		Set(cylinder, "_addCenterProbe", true);
+		Set(cylinder, "_importance", 3f);
 		Assert.Equal(2 * 7 + 2, cylinder.UpdateProbePositions().Count);
+		// Every probe keeps the volume's importance.
+		Assert.All(cylinder.UpdateProbePositions(), p => Assert.Equal(3f, p.importance));
 		Set(cylinder, "_addVolumeProbes", true);
 		Set(cylinder, "_densityDepth", 0.5f);
 		var rings = cylinder.UpdateProbePositions();
