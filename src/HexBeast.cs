@@ -219,9 +219,9 @@ public class HexBeast : HexTile, IVariable {
 		animationObject.CrossFade(nudgeAnimation, length * 0.05f);
 		
 		// The illegal sound is started only when no earlier one is tracked, so fast nudges do not
-		// overlap it.
+		// overlap it; the reference clears when it finishes.
 		if(_illegalSource == null)
-			_illegalSource = SoundFactory.Prefetch(illegalSound).SetPosition(transform.position, false).Play().instance;
+			_illegalSource = SoundFactory.Prefetch(illegalSound).SetPosition(transform.position, false).OnComplete((instance) => { _illegalSource = null; }).Play().instance;
 		
 		yield return new WaitForSeconds(length * 0.75f);
 		animationObject.Blend(nudgeAnimation, 0, length * 0.25f);

@@ -39,6 +39,9 @@ public class PlayTests : EngineTest
 		Assert.Equal(26, Cell(Tile("Girl")));
 		Assert.Equal(0, Arena.Instance.Moves);
 		Assert.Contains("Audio: play sfxTileNudge", log);
+		// Each refusal, once the last one's sounds have ended, nudges the girl and the wolf with a sound.
+		Run("tile 26", "wait 1", "tile 26", "wait 1");
+		Assert.Equal(6, log.Count(l => l == "Audio: play sfxTileNudge"));
 		Assert.Empty(errors);
 	}
 
