@@ -76,10 +76,14 @@ public class MenuTests : EngineTest
 		MainMenu();
 		for (int i = 0; i < 5; i++)
 			Profile.stars.MetricSet(i.ToString("00"), 3);
+		// After an earlier visit a tab still acts once: the dock swaps its parts at the low point of its dip.
+		Run("click buttonCustomize", "wait 2", "key Escape", "wait 2");
 		Run("click buttonCustomize", "wait 2", "click Unlock_Summer", "wait 1");
 		Assert.Equal(Arena.Season.Summer, Arena.CurrentSeason);
 
-		Run("click customize1", "wait 1", "click Unlock_WispWing2", "click paint3", "click customize2", "wait 1", "click paint5", "wait 1");
+		Run("click customize1");
+		Assert.Equal(Unlockable.Theme, Controller.stateCustomize.buttons.unlockableDock.unlockType);
+		Run("wait 1", "click Unlock_WispWing2", "click paint3", "click customize2", "wait 1", "click paint5", "wait 1");
 		var wisp = Wisp.instance;
 		Assert.Equal(1, wisp.WingIndex);
 		Assert.Equal(3, wisp.WingColorIndex);
