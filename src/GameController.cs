@@ -74,7 +74,7 @@ public class GameController : BBStateMachineBehaviour
 	public Color[] colors;
 
 	[NonSerialized] public List<UnlockManager.Unlock> unlockQueue;
-	[NonSerialized] public SoundFactoryHandle menuMusic;
+	[NonSerialized] public static SoundFactoryHandle menuMusic;
 
 	private int backCount;
 	public float userTouchDistance = 3f;
@@ -1399,15 +1399,15 @@ public class GameController : BBStateMachineBehaviour
 			
 			// Menu music is started once and kept, at volume 0, for the whole run. States only
 			// fade it in or out, so looping never restarts.
-			if (controller.menuMusic == null)
+			if (menuMusic == null)
 			{
-				controller.menuMusic = SoundFactory.Prefetch( "MusicTrack01").PlayLoop();
-				controller.menuMusic.SetVolume( 0f);
+				menuMusic = SoundFactory.Prefetch( "MusicTrack01").PlayLoop();
+				menuMusic.SetVolume( 0f);
 			}
 			
 			if (playMusic)
 			{
-				controller.menuMusic.Fade( 1f, 1f, SoundFactorySilenceBehaviour.Pause);
+				menuMusic.Fade( 1f, 1f, SoundFactorySilenceBehaviour.Pause);
 			}
 
 			if (menu != null)
@@ -1449,8 +1449,8 @@ public class GameController : BBStateMachineBehaviour
 
 		public override void Exit()
 		{
-			if (controller.menuMusic != null)
-				controller.menuMusic.Fade( 0f, 1f, SoundFactorySilenceBehaviour.Pause);
+			if (menuMusic != null)
+				menuMusic.Fade( 0f, 1f, SoundFactorySilenceBehaviour.Pause);
 
 			if (menuSections != null)
 			{

@@ -54,7 +54,7 @@ public class AudioTests : EngineTest
 		Assert.Equal(0.5f, Track("MusicSpring").source.Volume);
 		Assert.Equal(0f, Track("MusicWinter").source.Volume);
 		Assert.Equal(0f, Track("MusicTrack02").source.Volume);
-		var menuMusic = GameController.Instance.menuMusic.instance;
+		var menuMusic = GameController.menuMusic.instance;
 		Assert.Equal(SoundFactoryInstanceState.Paused, menuMusic.state);
 
 		Run("key Escape", "wait 2");

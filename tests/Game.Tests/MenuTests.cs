@@ -195,6 +195,7 @@ public class MenuTests : EngineTest
 		Assert.Equal("credits", SceneManager.GetActiveScene().name);
 		Run("click backButton", "wait 4");
 		Assert.IsType<GameController.MainMenuState>(Controller.state);
+		Assert.Single(UnityEngine.Object.FindObjectsOfType<SoundFactoryInstance>(), s => s.name == "MusicTrack01");
 		Run("click buttonVersion", "wait 100");
 		Assert.IsType<GameController.MainMenuState>(Controller.state);
 
