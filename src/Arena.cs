@@ -692,7 +692,6 @@ public class Arena : MonoBehaviour
 			if (crownSum == 60) Debug.Log("Got CROWN 60");
 
 			// Advance to next level....
-			ProfileController<Profiles, Profile>.CurrentProfile.lastLevel = Mathf.Min(CurrentLevel + 1, MaxUnlockedLevel);
 			// This is started by name so that NextLevelCancel can stop it with
 			// StopCoroutine(string).
 			StartCoroutine("NextLevel");

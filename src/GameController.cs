@@ -1011,6 +1011,8 @@ public class GameController : BBStateMachineBehaviour
 				ProfileController<Profiles,Profile>.CurrentProfile.seenHelpSigns.MetricSet( Arena.Instance.CurrentLevel.ToString(), 1);
 
 			ProfileController<Profiles,Profile>.CurrentProfile.UnlockLevel( Arena.Instance.CurrentLevel + 1);
+			// Set after the unlock, so the next start continues at the level just unlocked.
+			ProfileController<Profiles,Profile>.CurrentProfile.lastLevel = Mathf.Min( Arena.Instance.CurrentLevel + 1, Arena.MaxUnlockedLevel);
             
             // Stars earned before and after this level pick the new unlocks; each one is granted
             // to the profile at once, and the list is kept so OnNext can show them one by one.

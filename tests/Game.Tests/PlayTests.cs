@@ -27,6 +27,12 @@ public class PlayTests : EngineTest
 		Assert.IsType<GameController.DebriefState>(GameController.Instance.state);
 		Profiles.profiles[0] = null;
 		Assert.Equal(3, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
+
+		// Ended at the debrief, the next start continues at the next level.
+		EngineLoop.Reset();
+		MainMenu();
+		Run("click buttonStart", "wait 2");
+		Assert.Equal(1, Arena.Instance.CurrentLevel);
 		Assert.Empty(errors);
 	}
 
