@@ -27,6 +27,12 @@ public class PlayTests : EngineTest
 		Assert.IsType<GameController.DebriefState>(GameController.Instance.state);
 		Profiles.profiles[0] = null;
 		Assert.Equal(3, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
+
+		// Ended at the debrief, the next start continues at the next level.
+		EngineLoop.Reset();
+		MainMenu();
+		Run("click buttonStart", "wait 2");
+		Assert.Equal(1, Arena.Instance.CurrentLevel);
 		Assert.Empty(errors);
 	}
 
@@ -39,6 +45,9 @@ public class PlayTests : EngineTest
 		Assert.Equal(26, Cell(Tile("Girl")));
 		Assert.Equal(0, Arena.Instance.Moves);
 		Assert.Contains("Audio: play sfxTileNudge", log);
+		// Each refusal, once the last one's sounds have ended, nudges the girl and the wolf with a sound.
+		Run("tile 26", "wait 1", "tile 26", "wait 1");
+		Assert.Equal(6, log.Count(l => l == "Audio: play sfxTileNudge"));
 		Assert.Empty(errors);
 	}
 
