@@ -23,6 +23,7 @@ public static class Program
 			if (!Execute(line.Trim()))
 				break;
 		}
+		EngineLoop.Shutdown();
 		return 0;
 	}
 

@@ -96,6 +96,18 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void QuittingKeepsAPaintForTheNextStart()
+	{
+		PlayerPrefs.SetString("Language", "en-GB");
+		System.Console.SetIn(new System.IO.StringReader("wait 30\nclick buttonCustomize\nwait 2\nclick customize1\nwait 1\nclick paint2\nquit\n"));
+		Program.Main(new string[0]);
+		EngineLoop.Reset();
+		MainMenu();
+		Assert.Equal(2, Wisp.instance.WingColorIndex);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
 	public void StarsPastAThresholdShowAnUnlockCardThatOpensCustomize()
 	{
 		MainMenu();

@@ -291,6 +291,14 @@ namespace UnityEngine
 				Step(frameTime);
 		}
 
+		/// <summary>Ends the player as Unity does: OnApplicationQuit to every script, then every object destroyed (OnDisable, OnDestroy).</summary>
+		public static void Shutdown()
+		{
+			Broadcast("OnApplicationQuit");
+			foreach (var go in SceneObjects().Where(go => go.transform.parent == null).ToList())
+				go.DestroyNow();
+		}
+
 		/// <summary>Loads the scene at build index 0 at once, as the player does at launch.</summary>
 		public static void Boot()
 		{
