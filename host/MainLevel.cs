@@ -171,6 +171,7 @@ public static class MainLevel
 		dock.prototype = Designer.Ui<Image>("UnlockButton", dock.transform).gameObject.AddComponent<UnlockButton>();
 		dock.prototype.dock = dock;
 		dock.prototype.toggle = dock.prototype.gameObject.AddComponent<Toggle>();
+		dock.prototype.toggle.group = dock.gameObject.AddComponent<ToggleGroup>();
 		Designer.Fill(dock.prototype, dock.prototype.transform);
 		customize.buttons.unlockableDock = dock;
 	}

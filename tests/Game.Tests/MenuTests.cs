@@ -78,6 +78,8 @@ public class MenuTests : EngineTest
 			Profile.stars.MetricSet(i.ToString("00"), 3);
 		Run("click buttonCustomize", "wait 2", "click Unlock_Summer", "wait 1");
 		Assert.Equal(Arena.Season.Summer, Arena.CurrentSeason);
+		Run("click Unlock_Spring", "wait 1");
+		Assert.Equal(Arena.Season.Spring, Arena.CurrentSeason);
 
 		Run("click customize1", "wait 1", "click Unlock_WispWing2", "click paint3", "click customize2", "wait 1", "click paint5", "wait 1");
 		var wisp = Wisp.instance;

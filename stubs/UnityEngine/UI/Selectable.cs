@@ -1,5 +1,6 @@
-// Stand-in for Unity's Selectable, Button, Toggle, Slider, InputField and ScrollRect (UnityEngine.UI): values, events, clicks, typing.
+// Stand-in for Unity's Selectable, Button, Toggle, ToggleGroup, Slider, InputField and ScrollRect (UnityEngine.UI): values, events, clicks, typing.
 using System;
+using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -53,7 +54,12 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 
-		/// <summary>Setting a new value fires onValueChanged.</summary>
+		public ToggleGroup group;
+
+		/// <summary>
+		/// Setting a new value fires onValueChanged. In a group, one turned on turns the others off, and
+		/// without allowSwitchOff the one that is on stays on.
+		/// </summary>
 		public bool isOn
 		{
 			get { return _isOn; }
@@ -62,14 +68,53 @@ namespace UnityEngine.UI
 				if (_isOn == value)
 					return;
 				_isOn = value;
-				onValueChanged.Invoke(value);
+				if (group != null && IsActive() && (_isOn || !group.allowSwitchOff && !group.AnyTogglesOn()))
+				{
+					_isOn = true;
+					group.NotifyToggleOn(this);
+				}
+				onValueChanged.Invoke(_isOn);
 			}
+		}
+
+		protected override void OnEnable()
+		{
+			base.OnEnable();
+			if (group != null)
+				group.toggles.Add(this);
+		}
+
+		protected override void OnDisable()
+		{
+			if (group != null)
+				group.toggles.Remove(this);
+			base.OnDisable();
 		}
 
 		public virtual void OnPointerClick(PointerEventData eventData)
 		{
 			if (IsActive() && interactable)
 				isOn = !isOn;
+		}
+	}
+
+	/// <summary>Its enabled toggles register with it.</summary>
+	public class ToggleGroup : UIBehaviour
+	{
+		public bool allowSwitchOff;
+
+		internal readonly List<Toggle> toggles = new List<Toggle>();
+
+		public void NotifyToggleOn(Toggle toggle)
+		{
+			foreach (var other in toggles.ToArray())
+				if (other != toggle)
+					other.isOn = false;
+		}
+
+		public bool AnyTogglesOn()
+		{
+			return toggles.Exists(t => t.isOn);
 		}
 	}
 
