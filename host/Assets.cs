@@ -103,6 +103,14 @@ public static class Assets
 				Designer.Set(Prefab(warp).AddComponent<SoundFactorySpawner>(), "_audioName", "sfx" + warp);
 				Prefab(warp).AddComponent<WispColor>();
 			}
+			// The links the main menu opens (LinkOnPress), a prefab loaded by name on first use.
+			var links = Designer.Add<LinkFactory>("LinkFactory");
+			Designer.Set(links, "_links", new List<LinkFactory.Link>
+			{
+				new LinkFactory.Link { name = "twitter", url = "https://twitter.com" },
+				new LinkFactory.Link { name = "facebook", url = "https://www.facebook.com" },
+			});
+			Resources.Register("LinkFactory", links.gameObject);
 		});
 	}
 

@@ -111,6 +111,9 @@ public static class MainLevel
 		camera.gameObject.AddComponent<Widescreen>();
 		foreach (var menuState in menuStates)
 			Designer.Fill(menuState, menuState.menuSections[0].Anchor, 4, "wispCamera", "unlockableDock");
+		// Twitter and Facebook open their links through the LinkFactory.
+		Designer.Set(controller.stateMainMenu.buttons.buttonTwitter.gameObject.AddComponent<LinkOnPress>(), "_linkName", "twitter");
+		Designer.Set(controller.stateMainMenu.buttons.buttonFacebook.gameObject.AddComponent<LinkOnPress>(), "_linkName", "facebook");
 		// A swipe to the left turns to the next page of the level select, to the right the previous one.
 		gesture.swipeArcSets.Add(new BBGesture.BBGestureArcSet
 		{

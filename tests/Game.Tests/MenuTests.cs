@@ -110,6 +110,16 @@ public class MenuTests : EngineTest
 	}
 
 	[Fact]
+	public void TheMainMenusTwitterAndFacebookOpenTheirLinks()
+	{
+		MainMenu();
+		Run("click buttonTwitter", "click buttonFacebook");
+		Assert.Contains("Application.OpenURL: https://twitter.com", log);
+		Assert.Contains("Application.OpenURL: https://www.facebook.com", log);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
 	public void StarsPastAThresholdShowAnUnlockCardThatOpensCustomize()
 	{
 		MainMenu();
