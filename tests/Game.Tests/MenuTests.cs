@@ -80,6 +80,8 @@ public class MenuTests : EngineTest
 		Run("click buttonCustomize", "wait 2", "key Escape", "wait 2");
 		Run("click buttonCustomize", "wait 2", "click Unlock_Summer", "wait 1");
 		Assert.Equal(Arena.Season.Summer, Arena.CurrentSeason);
+		Run("click Unlock_Spring", "wait 1");
+		Assert.Equal(Arena.Season.Spring, Arena.CurrentSeason);
 
 		Run("click customize1");
 		Assert.Equal(Unlockable.Theme, Controller.stateCustomize.buttons.unlockableDock.unlockType);
@@ -96,6 +98,28 @@ public class MenuTests : EngineTest
 		Profile.SetSpritePart("WispFlare", 2);
 		MessageCustomizeSprite.Send();
 		Assert.False(hidden.toggle.isOn);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void QuittingKeepsAPaintForTheNextStart()
+	{
+		PlayerPrefs.SetString("Language", "en-GB");
+		System.Console.SetIn(new System.IO.StringReader("wait 30\nclick buttonCustomize\nwait 2\nclick customize1\nwait 1\nclick paint2\nquit\n"));
+		Program.Main(new string[0]);
+		EngineLoop.Reset();
+		MainMenu();
+		Assert.Equal(2, Wisp.instance.WingColorIndex);
+		Assert.Empty(errors);
+	}
+
+	[Fact]
+	public void TheMainMenusTwitterAndFacebookOpenTheirLinks()
+	{
+		MainMenu();
+		Run("click buttonTwitter", "click buttonFacebook");
+		Assert.Contains("Application.OpenURL: https://twitter.com", log);
+		Assert.Contains("Application.OpenURL: https://www.facebook.com", log);
 		Assert.Empty(errors);
 	}
 
