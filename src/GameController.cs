@@ -2399,7 +2399,7 @@ public class GameController : BBStateMachineBehaviour
 			base.Update();
 
 			if (Input.GetKeyDown( KeyCode.Escape))
-				controller.OnBack();
+				help.Viewing = false;
 		}
 
 		private void HandleShowHelpTile( MessageShowHelpTile message)

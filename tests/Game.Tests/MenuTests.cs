@@ -177,7 +177,11 @@ public class MenuTests : EngineTest
 		Assert.IsType<GameController.PlayState>(Controller.state);
 		Assert.Equal(0f, HexTile.helpTile.group.alpha);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Bubble>());
+		// Escape closes it as well, and the next tap is a move again.
+		Run("tile 25", "wait 1", "key Escape", "wait 1");
+		Assert.False(HexTile.helpTile.Viewing);
 		Run("tile 27", "wait 1");
+		Assert.IsType<GameController.PlayState>(Controller.state);
 		Assert.Equal(1, Arena.Instance.Moves);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<Bubble>());
 		Assert.Empty(errors);
