@@ -1512,7 +1512,7 @@ public class GameController : BBStateMachineBehaviour
 		{
 			if (gestureType == BBGestureType.Up)
 			{
-				controller.OnBack();
+				Continue();
 				SoundFactory.Prefetch( "sfxButtonDown").Play();
 			}
 		}

@@ -65,7 +65,8 @@ public class MenuTests : EngineTest
 		Assert.Equal("Your progress has been cleared.", Controller.stateNotify.buttons.notifyMessage.text);
 		Assert.Equal(0, Arena.TotalStars);
 		Run("tile 27", "wait 1");
-		Assert.IsType<GameController.OptionsState>(Controller.state);
+		Assert.IsType<GameController.MainMenuState>(Controller.state);
+		Run("click buttonOptions", "wait 1");
 		Assert.True(UnityEngine.Object.FindObjectOfType<FullscreenToggle>().toggleButton.isOn);
 		Assert.Empty(errors);
 	}
