@@ -1132,6 +1132,7 @@ public class Arena : MonoBehaviour
 			yield return ResetLevel(0);
 			_replay = replay;
 			HexTile.spriteTile.Snap();
+			Replaying = true;
 			yield return new WaitForSeconds(1.0f);
 		}
 		else
@@ -1140,7 +1141,7 @@ public class Arena : MonoBehaviour
 			Replaying = true;
 			yield return new WaitForSeconds(1.0f);
 		}
-		// This is a copy, because MoveTile appends to _replay during replays.
+		// This is a copy, because MoveTile takes each move off the queue as it plays it.
 		queue = new List<int>(_replay.ToArray()); // need to copy since logging contributes to replay...
 
 		// Short pause at the beginning.

@@ -259,6 +259,9 @@ public class MenuTests : EngineTest
 		Run("key U", "wait 1", "key U", "wait 1");
 		Assert.Equal(start, Arena.Instance.Tiles.Select(t => t.transform.position));
 		Assert.Empty(Profile.GetReplay(0));
+		// The cheat P replays the level's moves without recording them again.
+		Run("key BackQuote", "type backstage", "key BackQuote", "tile 27", "wait 1", "key P", "wait 3", "tile 19", "wait 1");
+		Assert.Equal(new[] { 27, 19 }, Profile.GetReplay(0));
 
 		// Replays: saved under "replay" and read back; the next level's moves are a list of their own.
 		Profile.SetReplay(3, new System.Collections.Generic.List<int> { 4, 5 });
