@@ -655,8 +655,7 @@ public class Arena : MonoBehaviour
 				nLevelStars++;	
 			}
 
-			// The par star also needs all berries, so the most stars is 3 and the least is 1.
-			if (moves <= CurrentLevelData.par && BerriesLevelCount == BerriesCollectedCount)
+			if (moves <= CurrentLevelData.par)
 			{
 				Analytics.CustomEvent("LevelMetric", new Dictionary<string, object>{ {"Level", Arena.Instance.CurrentLevel}, { "Moves", moves } });
 				nLevelStars++;

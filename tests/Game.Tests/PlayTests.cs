@@ -27,6 +27,15 @@ public class PlayTests : EngineTest
 		Assert.IsType<GameController.DebriefState>(GameController.Instance.state);
 		Profiles.profiles[0] = null;
 		Assert.Equal(3, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
+
+		// Won at par without its berry: the debrief shows the first and the par star, and saves them.
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteKey("Profile00");
+		MainMenu((26, "Girl"), (27, "Sprite"), (28, "Cottage"), (35, "Flowers"), (0, "BerryBush"));
+		Run("click buttonStart", "wait 2", "tile 26", "wait 15");
+		Assert.Equal(2, GameController.Instance.stateDebrief.stars.Count(s => s.activeSelf));
+		Profiles.profiles[0] = null;
+		Assert.Equal(2, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
 		Assert.Empty(errors);
 	}
 
