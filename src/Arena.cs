@@ -655,8 +655,7 @@ public class Arena : MonoBehaviour
 				nLevelStars++;	
 			}
 
-			// The par star also needs all berries, so the most stars is 3 and the least is 1.
-			if (moves <= CurrentLevelData.par && BerriesLevelCount == BerriesCollectedCount)
+			if (moves <= CurrentLevelData.par)
 			{
 				Analytics.CustomEvent("LevelMetric", new Dictionary<string, object>{ {"Level", Arena.Instance.CurrentLevel}, { "Moves", moves } });
 				nLevelStars++;
@@ -1131,6 +1130,7 @@ public class Arena : MonoBehaviour
 			yield return ResetLevel(0);
 			_replay = replay;
 			HexTile.spriteTile.Snap();
+			Replaying = true;
 			yield return new WaitForSeconds(1.0f);
 		}
 		else
@@ -1139,7 +1139,7 @@ public class Arena : MonoBehaviour
 			Replaying = true;
 			yield return new WaitForSeconds(1.0f);
 		}
-		// This is a copy, because MoveTile appends to _replay during replays.
+		// This is a copy, because MoveTile takes each move off the queue as it plays it.
 		queue = new List<int>(_replay.ToArray()); // need to copy since logging contributes to replay...
 
 		// Short pause at the beginning.

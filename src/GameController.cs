@@ -1516,7 +1516,7 @@ public class GameController : BBStateMachineBehaviour
 		{
 			if (gestureType == BBGestureType.Up)
 			{
-				controller.OnBack();
+				Continue();
 				SoundFactory.Prefetch( "sfxButtonDown").Play();
 			}
 		}
@@ -2403,7 +2403,7 @@ public class GameController : BBStateMachineBehaviour
 			base.Update();
 
 			if (Input.GetKeyDown( KeyCode.Escape))
-				controller.OnBack();
+				help.Viewing = false;
 		}
 
 		private void HandleShowHelpTile( MessageShowHelpTile message)

@@ -65,7 +65,8 @@ public class MenuTests : EngineTest
 		Assert.Equal("Your progress has been cleared.", Controller.stateNotify.buttons.notifyMessage.text);
 		Assert.Equal(0, Arena.TotalStars);
 		Run("tile 27", "wait 1");
-		Assert.IsType<GameController.OptionsState>(Controller.state);
+		Assert.IsType<GameController.MainMenuState>(Controller.state);
+		Run("click buttonOptions", "wait 1");
 		Assert.True(UnityEngine.Object.FindObjectOfType<FullscreenToggle>().toggleButton.isOn);
 		Assert.Empty(errors);
 	}
@@ -205,7 +206,11 @@ public class MenuTests : EngineTest
 		Assert.IsType<GameController.PlayState>(Controller.state);
 		Assert.Equal(0f, HexTile.helpTile.group.alpha);
 		Assert.NotNull(UnityEngine.Object.FindObjectOfType<Bubble>());
+		// Escape closes it as well, and the next tap is a move again.
+		Run("tile 25", "wait 1", "key Escape", "wait 1");
+		Assert.False(HexTile.helpTile.Viewing);
 		Run("tile 27", "wait 1");
+		Assert.IsType<GameController.PlayState>(Controller.state);
 		Assert.Equal(1, Arena.Instance.Moves);
 		Assert.Null(UnityEngine.Object.FindObjectOfType<Bubble>());
 		Assert.Empty(errors);
@@ -283,6 +288,9 @@ public class MenuTests : EngineTest
 		Run("key U", "wait 1", "key U", "wait 1");
 		Assert.Equal(start, Arena.Instance.Tiles.Select(t => t.transform.position));
 		Assert.Empty(Profile.GetReplay(0));
+		// The cheat P replays the level's moves without recording them again.
+		Run("key BackQuote", "type backstage", "key BackQuote", "tile 27", "wait 1", "key P", "wait 3", "tile 19", "wait 1");
+		Assert.Equal(new[] { 27, 19 }, Profile.GetReplay(0));
 
 		// Replays: saved under "replay" and read back; the next level's moves are a list of their own.
 		Profile.SetReplay(3, new System.Collections.Generic.List<int> { 4, 5 });
