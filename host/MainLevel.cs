@@ -18,13 +18,16 @@ public static class MainLevel
 	public static void Build()
 	{
 		Designer.Add<EventSystem>("EventSystem");
+		// Made before the main camera, so that each frame its CameraLookAt turns the camera after
+		// the play state has moved it.
+		var controller = Designer.Add<GameController>("GameController");
 
 		var lookAtTarget = Designer.Make("LookAtTarget").transform;
 		var menuLookAtTarget = Designer.Make("MenuLookAtTarget").transform;
 		menuLookAtTarget.position = new Vector3(0f, 0f, 4f);
 		var menuTransform = Designer.Make("MenuTransform").transform;
 		menuTransform.position = new Vector3(0f, 3f, -6f);
-		menuTransform.rotation = Quaternion.Euler(20f, 0f, 0f);
+		menuTransform.rotation = Quaternion.LookRotation(menuLookAtTarget.position - menuTransform.position);
 
 		var orbit = Designer.Add<OrbitCamera>("OrbitCamera");
 		orbit.transform.rotation = Quaternion.Euler(50f, 0f, 0f);
@@ -37,9 +40,6 @@ public static class MainLevel
 		look.mainCamera = camera;
 		look.lookAtTarget = lookAtTarget;
 		look.orbit = orbit;
-		// Kept for the arena, which takes the orbit camera from it; every camera state turns the
-		// camera itself, so it does not turn it to the target every frame.
-		look.enabled = false;
 
 		var uiCamera = Designer.Add<Camera>("UI Camera");
 		var canvas = Designer.Ui<Canvas>("Canvas", uiCamera.transform);
@@ -75,7 +75,6 @@ public static class MainLevel
 		ginjah.tileCollider = ginjah.gameObject.AddComponent<BoxCollider>();
 		ginjah.animator = ginjah.gameObject.AddComponent<Animator>();
 
-		var controller = Designer.Add<GameController>("GameController");
 		controller.lookAtTarget = lookAtTarget;
 		controller.menuLookAtTarget = menuLookAtTarget;
 		controller.canvas = canvas;

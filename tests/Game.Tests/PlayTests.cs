@@ -81,13 +81,19 @@ public class PlayTests : EngineTest
 	public void ARightClickRecentresTheCameraOnATileAndResetCameraReturnsIt()
 	{
 		MainMenu((26, "Girl"), (27, "Sprite"), (0, "Cottage"));
+		// The camera turns to the look-at target; the menu's pose looks at it too.
+		var camera = Camera.main.transform;
+		System.Func<Vector3, float> off = target => Vector3.Angle(camera.forward, target - camera.position);
+		Assert.InRange(Quaternion.Angle(GameController.Instance.stateMainMenu.menuTransform.rotation, camera.rotation), 0f, 0.1f);
 		Run("click buttonStart", "wait 2");
 		var focus = GameController.Instance.lookAtTarget.position;
 
 		Run("tile 0", "wait 1", "key Mouse1", "wait 1");
 		Assert.Equal(Tile("Cottage").transform.position, GameController.Instance.lookAtTarget.position);
+		Assert.InRange(off(Tile("Cottage").transform.position), 0f, 0.1f);
 
 		Run("key C", "wait 1");
 		Assert.Equal(focus, GameController.Instance.lookAtTarget.position);
+		Assert.InRange(off(focus), 0f, 0.1f);
 	}
 }
