@@ -1,7 +1,8 @@
-// The mainLevel scene's sound, as a designer places it: the music manager with its tile, season and menu
-// tracks, the audio manager with the mixer's volume channels, a volume slider per channel in the options
-// menu, button sounds on the menu buttons, a proxy listener on the board, the forest ambience of play and
-// the wisp's hum, which follows its speed. Every sound is a silent placeholder from the sound catalogue.
+// The game's sound, as a designer places it: in the boot scene the audio manager with the mixer's volume
+// channels; in mainLevel the music manager with its tile, season and menu tracks, a volume slider per channel
+// in the options menu, button sounds on the menu buttons, a proxy listener on the board, the forest ambience
+// of play and the wisp's hum, which follows its speed. Every sound is a silent placeholder from the sound
+// catalogue.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -29,15 +30,19 @@ public static class MainLevelAudio
 		get { return TileStems.Keys.Concat(System.Enum.GetNames(typeof(Arena.Season))).Select(s => "Music" + s).Concat(MenuTracks); }
 	}
 
-	/// <summary>The mixer of the scene last built, whose parameters the audio manager and the sliders set.</summary>
+	/// <summary>The mixer, whose parameters the audio manager and the sliders set.</summary>
 	public static AudioMixer Mixer { get; private set; }
 
-	public static void Build(GameController controller, Transform canvas)
+	/// <summary>The boot scene's audio manager: its Start stores the first-run volumes before mainLevel's OnEnables read them.</summary>
+	public static void Boot()
 	{
 		Mixer = new AudioMixer { name = "MainMixer" };
 		Designer.Set(Designer.Add<AudioManager>("AudioManager"), "channels", Channels
 			.Select(c => new AudioManager.AudioChannel { audioMixer = Mixer, parameter = c.parameter, defaultValue = c.volume }).ToList());
+	}
 
+	public static void Build(GameController controller, Transform canvas)
+	{
 		// Adding MusicManager in the editor runs its Reset: a track per tile type.
 		var music = Designer.Add<MusicManager>("MusicManager");
 		typeof(MusicManager).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(music, null);

@@ -28,5 +28,6 @@ public static class Scenes
 	{
 		var initialize = new GameObject("Initialize").AddComponent<Initialize>();
 		initialize.initializeGameObjects = Assets.Persistent();
+		MainLevelAudio.Boot();
 	}
 }

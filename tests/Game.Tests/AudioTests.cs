@@ -219,24 +219,26 @@ public class AudioTests : EngineTest
 	[Fact]
 	public void TheMusicAndVolumeRules()
 	{
-		// The first start writes each channel's default.
+		// The first start writes each channel's default before the main level's music reads it.
 		MainMenu(Board);
 		Assert.Equal(1f, PlayerPrefs.GetFloat("MasterVolume"));
 		Assert.Equal(0.8f, PlayerPrefs.GetFloat("MusicVolume"));
+		Assert.Equal(0.8f, Track("MusicTrack02").source.Volume);
 		Run("click buttonStart", "wait 2");
 
 		// A track's target is count x volumePerTile x volume, reached at 1/transitionTime a second; counts are recounted, not added.
 		var music = MusicManager.Instance;
-		music.volume = 1f;
 		var ground = Track("MusicGround");
+		Assert.Equal(3 * 0.1f * 0.8f, ground.source.Volume, 4);
+		music.volume = 2f;
 		ground.transitionTime = 2f;
 		music.ReevaluateTracks();
 		music.ReevaluateTracks();
 		Assert.Equal(3, ground.count);
 		Wait(0.5f);
-		Assert.Equal(0.25f, ground.source.Volume, 2);
+		Assert.Equal(0.24f + 0.25f, ground.source.Volume, 2);
 		Wait(0.5f);
-		Assert.Equal(0.3f, ground.source.Volume, 2);
+		Assert.Equal(0.6f, ground.source.Volume, 2);
 
 		// A slider saves and applies each change while the options menu is open, and not once it is closed.
 		Run("key Escape", "wait 2", "click buttonOptions", "wait 1");
