@@ -36,6 +36,7 @@ public static class MainLevel
 		camera.tag = "MainCamera";
 		camera.gameObject.AddComponent<AudioListener>();
 		camera.gameObject.AddComponent<AdvancedSepiaTone>();
+		camera.gameObject.AddComponent<bbFlareLayer>();
 		var look = camera.gameObject.AddComponent<CameraLookAt>();
 		look.mainCamera = camera;
 		look.lookAtTarget = lookAtTarget;

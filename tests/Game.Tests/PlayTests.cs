@@ -25,6 +25,9 @@ public class PlayTests : EngineTest
 		Run("click buttonStart", "wait 2", "tile 26", "wait 15");
 
 		Assert.IsType<GameController.DebriefState>(GameController.Instance.state);
+		// The main camera's flare layer draws the sun glow.
+		var sun = Object.FindObjectsOfType<bbFlare>().First(f => f.name == "sunGlow");
+		Assert.Contains(sun.blobs[0].materials[0], Camera.main.GetComponent<bbFlareLayer>().materials);
 		Profiles.profiles[0] = null;
 		Assert.Equal(3, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
 		Assert.Empty(errors);
