@@ -25,6 +25,9 @@ public class PlayTests : EngineTest
 		Run("click buttonStart", "wait 2", "tile 26", "wait 15");
 
 		Assert.IsType<GameController.DebriefState>(GameController.Instance.state);
+		// The main camera's flare layer draws the sun glow.
+		var sun = Object.FindObjectsOfType<bbFlare>().First(f => f.name == "sunGlow");
+		Assert.Contains(sun.blobs[0].materials[0], Camera.main.GetComponent<bbFlareLayer>().materials);
 		Profiles.profiles[0] = null;
 		Assert.Equal(3, Profiles.LoadProfile(0).stars.MetricGet("00", 0));
 
@@ -99,13 +102,19 @@ public class PlayTests : EngineTest
 	public void ARightClickRecentresTheCameraOnATileAndResetCameraReturnsIt()
 	{
 		MainMenu((26, "Girl"), (27, "Sprite"), (0, "Cottage"));
+		// The camera turns to the look-at target; the menu's pose looks at it too.
+		var camera = Camera.main.transform;
+		System.Func<Vector3, float> off = target => Vector3.Angle(camera.forward, target - camera.position);
+		Assert.InRange(Quaternion.Angle(GameController.Instance.stateMainMenu.menuTransform.rotation, camera.rotation), 0f, 0.1f);
 		Run("click buttonStart", "wait 2");
 		var focus = GameController.Instance.lookAtTarget.position;
 
 		Run("tile 0", "wait 1", "key Mouse1", "wait 1");
 		Assert.Equal(Tile("Cottage").transform.position, GameController.Instance.lookAtTarget.position);
+		Assert.InRange(off(Tile("Cottage").transform.position), 0f, 0.1f);
 
 		Run("key C", "wait 1");
 		Assert.Equal(focus, GameController.Instance.lookAtTarget.position);
+		Assert.InRange(off(focus), 0f, 0.1f);
 	}
 }
