@@ -1140,7 +1140,7 @@ public class Arena : MonoBehaviour
 			yield return new WaitForSeconds(1.0f);
 		}
 		// This is a copy, because MoveTile takes each move off the queue as it plays it.
-		queue = new List<int>(_replay.ToArray()); // need to copy since logging contributes to replay...
+		queue = new List<int>(_replay.ToArray());
 
 		// Short pause at the beginning.
 		GameController.InputLock();
