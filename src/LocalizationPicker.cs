@@ -17,7 +17,7 @@ public class LocalizationPicker : MonoBehaviour
 
     public string level;
 
-    private List<GameLocalization.Locale> _locales;
+    private List<GameLocalization.Locale> _locales = new List<GameLocalization.Locale>();
     private int _current = 0;
 
     public int Current
@@ -70,8 +70,9 @@ public class LocalizationPicker : MonoBehaviour
         localizationData.GetSupportedLocales(_locales);
         Current = -1;
 
-        // Selects the saved language, defaulting to "en-GB"; with no match Current stays -1.
-        string lang = PlayerPrefs.GetString("Language", "en-GB");
+        // Selects the language the localization loaded: the saved one, or "en-GB" when none is saved
+        // or the saved one has no table.
+        string lang = localizationData.currentLocale.code;
 
         for (int i = 0; i < _locales.Count; i++)
         {
