@@ -125,7 +125,7 @@ namespace PelviVio
 		// Removes a key value pair from the dictionary. 
 		// Returns the bool result.
 		//--------------------------------------------------------------------------------
-		public bool Remove( KeyValuePair<string, JsonElement> item ) { return _elements.Remove( item.Key ); }
+		public bool Remove( KeyValuePair<string, JsonElement> item ) { return Contains( item ) && _elements.Remove( item.Key ); }
 		
 		#endregion // IDictionary methods
 

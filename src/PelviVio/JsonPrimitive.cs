@@ -174,7 +174,7 @@ namespace PelviVio
 		
 		public override string	AsString()
 		{
-			return IsString ? (string)_value : _value.ToString();
+			return IsString ? (string)_value : _value?.ToString();
 		}
 
 		#endregion // JsonElement value conversion methods
