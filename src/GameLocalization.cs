@@ -428,7 +428,7 @@ public class GameLocalization : ScriptableObject
             string[] localeFiles = Directory.GetFiles(Application.dataPath + "/languages/", "*.json", SearchOption.AllDirectories);
             for(int i = 0; i < localeFiles.Length; i++)
             {
-                locales.Add(LoadLanguageFromJson(new StreamReader(localeFiles[i]).ReadToEnd()));
+                locales.Add(LoadLanguageFromJson(File.ReadAllText(localeFiles[i])));
             }
         }
         
