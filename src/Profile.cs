@@ -257,6 +257,7 @@ public class Profile : ProfileData
 		_theme = LoadInt (obj, "season", 0);
 
 		_seenCrowningMessage = LoadBool (obj, "seenCrowningMessage");
+		_firstTimeRun = obj.Get ("firstTimeRun", true);
 
 		playerLives = LoadIntData (obj, "playerLives");
 		// A save without lives, or with an empty list, gets the same InitialLives zero slots as a
@@ -349,6 +350,7 @@ public class Profile : ProfileData
 		// same key.
 		json.Add ("season", theme);
 		json.Add ("seenCrowningMessage", _seenCrowningMessage);
+		json.Add ("firstTimeRun", _firstTimeRun);
 		json.Add ("currentCustomization", currentCustomization);
 		json.Add ("seenLimitedUndoMessage", _seenLimitedUndoMessage);
 		json.Add ("playerLives", SaveData(playerLives));
@@ -839,7 +841,7 @@ public class Profile : ProfileData
 			moves = new List<int>();
 		}
 
-		public Replay(string dataString)
+		public Replay(string dataString) : this()
 		{
 			FromString(dataString);
 		}

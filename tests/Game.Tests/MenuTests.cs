@@ -288,17 +288,23 @@ public class MenuTests : EngineTest
 		Run("key U", "wait 1", "key U", "wait 1");
 		Assert.Equal(start, Arena.Instance.Tiles.Select(t => t.transform.position));
 		Assert.Empty(Profile.GetReplay(0));
+		// Saved with every move undone, the replay reads back as none.
+		Profiles.SaveProfile(Profile);
+		Profiles.profiles[0] = null;
+		Assert.False(Profiles.LoadProfile(0).HasReplayLevel(0));
 		// The cheat P replays the level's moves without recording them again.
 		Run("key BackQuote", "type backstage", "key BackQuote", "tile 27", "wait 1", "key P", "wait 3", "tile 19", "wait 1");
 		Assert.Equal(new[] { 27, 19 }, Profile.GetReplay(0));
 
-		// Replays: saved under "replay" and read back; the next level's moves are a list of their own.
+		// Replays and the first-run flag: saved and read back; the next level's moves are a list of their own.
 		Profile.SetReplay(3, new System.Collections.Generic.List<int> { 4, 5 });
+		Profile.firstTimeRun = false;
 		Run("tile 27", "wait 1", "click resetButton", "wait 1");
 		Profiles.profiles[0] = null;
 		var loaded = Profiles.LoadProfile(0);
 		Assert.Equal(new[] { 4, 5 }, loaded.GetReplay(3));
 		Assert.Null(loaded.GetReplay(0));
+		Assert.False(loaded.firstTimeRun);
 		Assert.Equal(new[] { 4, 5 }, new Profile.Replay(new Profile.Replay { level = 3, moves = { 4, 5 } }.ToDataString()).moves);
 		Assert.Empty(errors);
 	}
