@@ -1400,9 +1400,8 @@ public class Arena : MonoBehaviour
 			index.tiles[i] = new UndoState.TileState();
 			index.tiles[i].position = tiles[i].transform.position;
 			index.tiles[i].rotation = tiles[i].graphic.transform.rotation;
-			// Unlike GetBoardState, lastMove is not captured here, so undoing restores MovedTurn
-			// to the TileState default of zero.
 			index.tiles[i].state = tiles[i].state;
+			index.tiles[i].lastMove = tiles[i].MovedTurn;
 		}
 		undo = bbArrayUtility<UndoState>.Appended(undo, index);
 	}
