@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -113,8 +114,8 @@ public class LoadScreen : MonoBehaviour
 
         titles.RemoveAll(string.IsNullOrEmpty);
 
-        // A comparer returning random values gives a rough shuffle of the tips.
-        titles.Sort((x, y) => Random.Range(-1, 1));
+        // Each tip is given one random key, so the tips are shuffled.
+        titles = titles.OrderBy(x => Random.value).ToList();
 
         RectTransform rect = _title.rectTransform;
 
@@ -139,8 +140,8 @@ public class LoadScreen : MonoBehaviour
             yield return null;
         }
 
-        // This loop starts only when _target is already at least 0.9, so its body never runs.
-        while (_target < 0.9f)
+        // Once activation is held, the bar fills the rest of the way to 1.
+        while (_target < 1f)
         {
             if (!_holdLoad)
             {
