@@ -215,8 +215,8 @@ public class BBGesture : MonoBehaviour {
 			remove.Clear();
 		}
 		
-		// Ended touches were queued in the previous frame and removed above. They stay readable in
-		// gestures for the whole frame in which they end.
+		// Ended and cancelled touches were queued in the previous frame and removed above. They stay
+		// readable in gestures for the whole frame in which they end.
 		bbTouch[] touches = UserInput.touches;
 		if( touches == null )
 			return;
@@ -226,9 +226,12 @@ public class BBGesture : MonoBehaviour {
 			int id = touch.fingerId;
 			if( gestures.ContainsKey(id) ){
 				gestures[id].Update(touch);
+				// A cancelled touch ends without Tap or Swipe: Clear sends DragEnd and Up.
+				if( touch.phase == TouchPhase.Canceled )
+					gestures[id].Clear();
 				// Queue the removal instead of removing now. Callers can then still find this
 				// touch in gestures for the rest of the frame.
-				if( touch.phase == TouchPhase.Ended )
+				if( touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled )
 					remove.Add(id);
 			}else if( touch.phase == TouchPhase.Began ){
 				IGestureFilter[] filters = GetComponents<IGestureFilter>();

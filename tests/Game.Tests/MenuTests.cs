@@ -35,6 +35,19 @@ public class MenuTests : EngineTest
 		Run("key Escape", "wait 2", "click buttonLevelSelect", "wait 1", "swipe left", "wait 1");
 		var select = Controller.stateLevelSelect;
 		Assert.Equal(1, Profile.currentLevelPage);
+		// A cancelled touch is over, so the same finger's next quick swipe left turns the page.
+		var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
+		foreach (var (phase, x) in new[] { (TouchPhase.Began, 0f), (TouchPhase.Canceled, 0f), (TouchPhase.Began, 0f), (TouchPhase.Ended, -centre.x) })
+		{
+			Input.SetTouches(new Touch { phase = phase, position = centre + new Vector2(x, 0f) });
+			Wait(1 / 60f);
+			if (phase >= TouchPhase.Ended)
+			{
+				Input.SetTouches();
+				Wait(1f);
+			}
+		}
+		Assert.Equal(2, Profile.currentLevelPage);
 		Run("click pips3", "wait 1", "click buttonPrevious", "wait 1", "swipe right", "wait 1");
 		Assert.Equal(1, select.buttons.pips.selection);
 		Assert.Equal(Enumerable.Range(12, 12), select.buttons.buttonLevels.Select(b => b.Level));
