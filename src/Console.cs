@@ -144,11 +144,11 @@ public class Console : MonoBehaviour
 				
 		logs.Add(log);
 
-		// The cap keeps the first maxLogs entries and discards the newest, so once full, new
-		// messages stop appearing. With maxLogs 100 and 101 entries, index 100 is removed.
+		// The cap keeps the newest maxLogs entries and discards the oldest. With maxLogs 100 and
+		// 101 entries, index 0 is removed.
 		if (logs.Count > maxLogs)
 		{
-			logs.RemoveRange(maxLogs, logs.Count - maxLogs);
+			logs.RemoveRange(0, logs.Count - maxLogs);
 		}
 	}
 

@@ -324,6 +324,12 @@ public class DevConsole : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        // The log event is static: release the mirror so it does not outlive the console.
+        Application.logMessageReceived -= HandleLogMessageReceived;
+    }
+
     private void Focus()
     {
         _consoleInput.ActivateInputField();

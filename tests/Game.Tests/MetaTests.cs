@@ -162,6 +162,12 @@ public class MetaTests : EngineTest
 		Assert.Equal("Cheats are <color=red>disabled</color>", last());
 		Run("key BackQuote");
 		Assert.False(Field<Canvas>(console, "_canvas").enabled);
+
+		// A console destroyed while it mirrors the log hears the log no more.
+		console.ExecuteCommand("log");
+		UnityEngine.Object.DestroyImmediate(console.gameObject);
+		Debug.Log("after the console");
+		Assert.DoesNotContain("after the console", output.text);
 		Assert.True(errors.Count == 0, string.Join("\n", errors));
 	}
 
@@ -187,7 +193,7 @@ public class MetaTests : EngineTest
 			for (int i = 0; i < 120; i++)
 				Debug.LogWarning("warning " + i);
 			Assert.Equal(100, overlay.logs.Count);
-			Assert.DoesNotContain(overlay.logs, l => l.logString == "warning 119");
+			Assert.Equal("warning 119", overlay.logs.Last().logString);
 		}
 		finally
 		{
