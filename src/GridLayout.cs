@@ -57,7 +57,7 @@ public class GridLayout : MonoBehaviour
             // With rows set and columnsFirst on, index i gives row i / rows and col i % rows. For
             // example rows = 3, i = 7 gives row 2, col 1. The other branch works the same way with
             // columns.
-            if (_columns > 0 || _rows > 0)
+            if (_columnsFirst ? _rows > 0 : _columns > 0)
             {
                 if (_columnsFirst)
                 {
@@ -72,8 +72,8 @@ public class GridLayout : MonoBehaviour
             }
             else
             {
-                // With neither count set, everything goes on a single line: along x when
-                // columnsFirst is on, along y otherwise.
+                // Without the count the order divides by, everything goes on a single line: along
+                // x when columnsFirst is on, along y otherwise.
                 if (_columnsFirst)
                 {
                     col = i;

@@ -61,8 +61,8 @@ public class InitializationMessage : MonoBehaviour
 	/// </param>
 	public static void Add(GameObject argGameObject, bbInitializationEvent argInitialization, bbMessageDelivery argDelivery, string argMessage, string argMessageParameter)
 	{
-		// The fields are set only after AddComponent returns, and Awake may already have run by
-		// then, so an Awake choice passed here can miss its chance.
+		// The fields are set only after AddComponent returns. On an active object Awake and
+		// OnEnable have already run by then, so an Awake or OnEnable choice posts here.
 		InitializationMessage component ;
 		
 		component = argGameObject.AddComponent<InitializationMessage>();
@@ -70,6 +70,10 @@ public class InitializationMessage : MonoBehaviour
 		component.delivery = argDelivery;
 		component.message = argMessage;
 		component.messageParameter = argMessageParameter;
+		if( (argInitialization == bbInitializationEvent.Awake || argInitialization == bbInitializationEvent.OnEnable) && argGameObject.activeInHierarchy )
+		{
+			component.PostMessage();
+		}
 	}
 
 	/// <summary>

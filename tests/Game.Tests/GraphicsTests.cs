@@ -615,6 +615,10 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(new Vector3(0.5f, 0, 0), items[0].transform.localPosition);
 		Assert.Equal(new Vector3(1.5f, 2.25f, 0), items[3].transform.localPosition);
 		Assert.Equal(new Vector3(2.5f, 0, 0), items[4].transform.localPosition);
+		// Columns first with only the column count set: one line along x.
+		Set(grid, "_columnsFirst", true);
+		grid.Layout();
+		Assert.Equal(new Vector3(3.5f, 0.25f, 0), items[3].transform.localPosition);
 		Assert.False(hidden.activeSelf);
 		// The stand-in is a desktop player.
 		Assert.Equal("Click", platformLabel.label.text);
@@ -622,6 +626,9 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(0.8f * Vector3.one, platform.transform.localScale);
 		Assert.Equal("hello", log.got);
 		Assert.Null(receiver.GetComponent<InitializationMessage>());
+		// Added to an active object, an Awake or OnEnable message posts at once.
+		InitializationMessage.Add(receiver, bbInitializationEvent.OnEnable, bbMessageDelivery.SendMessage, "Ping", "again");
+		Assert.Equal("again", log.got);
 	}
 
 	[Fact]
