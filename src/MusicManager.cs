@@ -28,8 +28,8 @@ public class MusicManager : MonoBehaviour
 
   void OnEnable ()
   {
-    // Master volume comes from saved prefs on every enable.
-    volume = PlayerPrefs.GetFloat ("MusicVolume");
+    // Master volume comes from saved prefs on every enable; with none saved it keeps its value.
+    volume = PlayerPrefs.GetFloat ("MusicVolume", volume);
     // The first enabled instance wins; later ones stay enabled but are not reachable through
     // Instance.
     if (_instance == null)

@@ -219,7 +219,11 @@ public class AudioTests : EngineTest
 	[Fact]
 	public void TheMusicAndVolumeRules()
 	{
-		// The first start writes each channel's default before the main level's music reads it.
+		// With no volume saved a music manager keeps its own; the first start writes each channel's default before
+		// the main level's music reads it.
+		var unsaved = new GameObject("unsaved").AddComponent<MusicManager>();
+		Assert.Equal(1f, unsaved.volume);
+		UnityEngine.Object.DestroyImmediate(unsaved.gameObject);
 		MainMenu(Board);
 		Assert.Equal(1f, PlayerPrefs.GetFloat("MasterVolume"));
 		Assert.Equal(0.8f, PlayerPrefs.GetFloat("MusicVolume"));
