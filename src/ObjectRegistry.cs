@@ -101,7 +101,7 @@ public class ObjectRegistry : ScriptableObject {
 
 		public static GameObject Spawn(string argName) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) { 
+				if (register != null && register.GetObjectVariants() > 0) { 
 						GameObject gameObject = register.GetObject().gameObject;
 						// The pool is keyed by prefab name, so variants in different registers
 						// that share a name share one pool.
@@ -112,7 +112,7 @@ public class ObjectRegistry : ScriptableObject {
 
 		public static GameObject GetPrefab(string argName, int argVariant) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) { 
+				if (register != null && register.GetObjectVariants() > 0) { 
 						ObjectVariant variant = register.GetObject(argVariant);
 						return variant.gameObject;
 				}
@@ -121,7 +121,7 @@ public class ObjectRegistry : ScriptableObject {
     
 		public static GameObject Spawn(string argName, int argVariant) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) {
+				if (register != null && register.GetObjectVariants() > 0) {
 						ObjectVariant variant = register.GetObject(argVariant);
 
 						GameObject result = null;
@@ -151,7 +151,7 @@ public class ObjectRegistry : ScriptableObject {
 
 		public static GameObject Spawn(string argName, int argVariant, Vector3 position) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) {
+				if (register != null && register.GetObjectVariants() > 0) {
 						ObjectVariant variant = register.GetObject(argVariant);
 						GameObject result = ObjectFactory.Prefetch(variant.gameObject.name)
 								.Position(position).Rotation(variant.gameObject.transform.rotation).Spawn().gameObject;
@@ -166,7 +166,7 @@ public class ObjectRegistry : ScriptableObject {
 
 		public static GameObject Spawn(string argName, Vector3 argPosition) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) {
+				if (register != null && register.GetObjectVariants() > 0) {
 					GameObject variant = register.GetObject().gameObject;
 					return ObjectFactory.Prefetch(variant.gameObject.name)
 						.Position(argPosition).Rotation(variant.transform.rotation).Spawn().gameObject;
@@ -175,7 +175,7 @@ public class ObjectRegistry : ScriptableObject {
 		}
 		public static GameObject Spawn(string argName, Vector3 argPosition, Quaternion argRotation) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) {
+				if (register != null && register.GetObjectVariants() > 0) {
 						return ObjectFactory.Prefetch(register.GetObject().gameObject.name)
 								.Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 				}
@@ -183,7 +183,7 @@ public class ObjectRegistry : ScriptableObject {
 		}
 		public static GameObject Spawn(string argName, Vector3 argPosition, Quaternion argRotation, Vector3 argForce) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) {
+				if (register != null && register.GetObjectVariants() > 0) {
 						GameObject result = ObjectFactory.Prefetch(register.GetObject().gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 						// Force is applied only when a Rigidbody exists; otherwise the object
 						// spawns at rest.
@@ -196,7 +196,7 @@ public class ObjectRegistry : ScriptableObject {
 		}
 		public static GameObject Spawn(string argName, Vector3 argPosition, Quaternion argRotation, Vector3 argForce, Vector3 argTorque) {
 				ObjectRegister register = FindRegister(argName);
-				if (register != null && register.variants != null) {
+				if (register != null && register.GetObjectVariants() > 0) {
 						GameObject result = ObjectFactory.Prefetch(register.GetObject().gameObject.name).Position(argPosition).Rotation(argRotation).Spawn().gameObject;
 						if (result.GetComponent<Rigidbody>() != null) {
 								result.GetComponent<Rigidbody>().AddForce(argForce);
@@ -231,8 +231,8 @@ public class ObjectRegistry : ScriptableObject {
 		}
 		void HashRegister() {
 				// Skips the rebuild when there are no registers, or when the table exists and its
-				// count differs from the array length; a table whose count matches is rebuilt.
-				if (_registers != null && _registers.Count != registers.Length || registers == null) return;
+				// count matches the array length; a table whose count differs is rebuilt.
+				if (_registers != null && _registers.Count == registers.Length || registers == null) return;
 				_registers = new Hashtable();
 				foreach (ObjectRegister register in registers) {
 						// On duplicate names the earlier register is kept and later ones are

@@ -41,6 +41,14 @@ public class LibraryTests : EngineTest
 	}
 
 	[Fact]
+	public void TheObjectRegistryFindsRegistersAddedAfterItIsEnabled()
+	{
+		var registry = ScriptableObject.CreateInstance<ObjectRegistry>();
+		registry.registers = new[] { new ObjectRegistry.ObjectRegister("Queue") { variants = new[] { new ObjectRegistry.ObjectVariant(new GameObject("queue")) } } };
+		Assert.Equal(1, ObjectRegistry.GetVariantCount("Queue"));
+	}
+
+	[Fact]
 	public void TheWispStateMachineChangesStateOnItsSignals()
 	{
 		MainMenu();
