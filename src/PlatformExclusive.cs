@@ -27,14 +27,27 @@ public class PlatformExclusive : MonoBehaviour {
 		public bool showInEditor = false;
 
 		/// <summary>
-		/// Only showOnStandalone switches the listed objects on. Every other object in the list is
-		/// deactivated.
+		/// The listed objects are switched on when the running platform is in visiblePlatforms or
+		/// one of its flags is set, and deactivated otherwise.
 		/// </summary>
 		public void Validate(){
 
-			bool active = false;
+			RuntimePlatform platform = Application.platform;
+			bool active = visiblePlatforms.Contains(platform);
 
-			if(showOnStandalone){
+			if(showOnStandalone && (platform == RuntimePlatform.WindowsPlayer || platform == RuntimePlatform.OSXPlayer || platform == RuntimePlatform.LinuxPlayer)){
+				active = true;
+			}
+			if(showOnIOS && platform == RuntimePlatform.IPhonePlayer){
+				active = true;
+			}
+			if(showOnAndroid && platform == RuntimePlatform.Android){
+				active = true;
+			}
+			if(showOnMobile && Application.isMobilePlatform){
+				active = true;
+			}
+			if(showInEditor && Application.isEditor){
 				active = true;
 			}
 

@@ -588,8 +588,12 @@ public class GraphicsTests : EngineTest
 		Set(grid, "_oddColumnOffset", new Vector2(0, 0.25f));
 
 		var hidden = new GameObject("hidden");
+		var shown = new GameObject("shown");
+		shown.SetActive(false);
 		var exclusive = Inactive("exclusive").AddComponent<PlatformExclusive>();
-		exclusive.pairs = new List<PlatformExclusive.Pair> { new PlatformExclusive.Pair { gameObject = new List<GameObject> { hidden } } };
+		exclusive.pairs = new List<PlatformExclusive.Pair> {
+			new PlatformExclusive.Pair { gameObject = new List<GameObject> { hidden }, visiblePlatforms = new List<RuntimePlatform> { RuntimePlatform.Android }, showOnIOS = true },
+			new PlatformExclusive.Pair { gameObject = new List<GameObject> { shown }, visiblePlatforms = new List<RuntimePlatform> { RuntimePlatform.LinuxPlayer } } };
 
 		var platform = Inactive("platform");
 		var platformLabel = platform.AddComponent<PlatformLabel>();
@@ -616,12 +620,14 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(new Vector3(1.5f, 2.25f, 0), items[3].transform.localPosition);
 		Assert.Equal(new Vector3(2.5f, 0, 0), items[4].transform.localPosition);
 		Assert.False(hidden.activeSelf);
+		Assert.True(shown.activeSelf);
 		// The stand-in is a desktop player.
 		Assert.Equal("Click", platformLabel.label.text);
 		Assert.Equal(TextAnchor.MiddleRight, platformLabel.label.alignment);
 		Assert.Equal(0.8f * Vector3.one, platform.transform.localScale);
 		Assert.Equal("hello", log.got);
 		Assert.Null(receiver.GetComponent<InitializationMessage>());
+
 	}
 
 	[Fact]
