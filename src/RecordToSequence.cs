@@ -22,6 +22,7 @@ public class RecordToSequence : MonoBehaviour {
 
     private bool _correctCanvas = false;
     private bool _wasRecording = false;
+    private bool _restoreCanvas = false;
 
     private string _suffix = string.Empty;
 
@@ -31,12 +32,12 @@ public class RecordToSequence : MonoBehaviour {
 
     void Start() {
         // A fixed capture framerate makes game time advance by 1/frameRate per frame, so frames
-        // stay evenly spaced however slow saving is.
-        Time.captureFramerate = frameRate;
+        // stay evenly spaced however slow saving is. It is set only while recording.
+        Time.captureFramerate = record ? frameRate : 0;
         lastFrame = 0;
-        // Starting with the opposite of record makes the first Update run the start-recording step
-        // when record is already on.
-        _wasRecording = !record;
+        // Starting as not recording makes the first Update run the start-recording step when
+        // record is already on, and no stop-recording step when it is off.
+        _wasRecording = false;
     }
 
     void OnEnable() {
@@ -46,6 +47,11 @@ public class RecordToSequence : MonoBehaviour {
     }
 
 	void Update () {
+        if(_restoreCanvas) {
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            _restoreCanvas = false;
+        }
+
         if(record) {
             if(!_wasRecording) {
                 _suffix = System.DateTime.Now.ToString("yyyyMMdd-HHmm");
@@ -78,8 +84,10 @@ public class RecordToSequence : MonoBehaviour {
                 Time.captureFramerate = 0;
                 _wasRecording = false;
 
-                // Sound cues are written once when recording stops, as "frame-clipName " pairs.
+                // Sound cues are written once when recording stops, as "frame-clipName " pairs,
+                // and cleared for the next recording.
                 File.WriteAllText(string.Format("C:/tmp/record-{0}-audio.txt", _suffix), soundCues);
+                soundCues = string.Empty;
 
                 if(_correctCanvas) {
                     canvas.renderMode = RenderMode.ScreenSpaceCamera;
@@ -98,14 +106,15 @@ public class RecordToSequence : MonoBehaviour {
             }
 
             string suffix = System.DateTime.Now.ToString("yyyyMMdd-HHmm");
-            // Uses lastFrame from any recording, so a screenshot name repeats until that counter
-            // changes.
-            CaptureScreenshot(string.Format("C:/tmp/screenshot-{1}-{0:0000}.png", lastFrame, suffix), scale);
+            // Uses the frame count, so each screenshot of the same minute gets a name of its own.
+            CaptureScreenshot(string.Format("C:/tmp/screenshot-{1}-{0:0000}.png", Time.frameCount, suffix), scale);
             
             screenshot = false;
 
+            // The shot is taken at the end of the frame, so the canvas is switched back at the
+            // start of the next Update.
             if(canvasOverriden) {
-                canvas.renderMode = RenderMode.ScreenSpaceCamera;
+                _restoreCanvas = true;
             }
         }
 	}

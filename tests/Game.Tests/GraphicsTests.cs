@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using LightProbulator;
 using UnityEngine;
@@ -628,6 +630,35 @@ public class GraphicsTests : EngineTest
 		Assert.Equal("hello", log.got);
 		Assert.Null(receiver.GetComponent<InitializationMessage>());
 
+		// The recorder: each screenshot of a minute has a name of its own and is shot with the canvas overridden until the
+		// frame's end; a second recording's cue file holds only its own cues. Its "C:/tmp" folder is made in the data folder.
+		var canvas = new GameObject("canvas").AddComponent<Canvas>();
+		canvas.renderMode = RenderMode.ScreenSpaceCamera;
+		var recorder = Inactive("recorder").AddComponent<RecordToSequence>();
+		recorder.canvas = canvas;
+		recorder.capture = false;
+		var folder = Directory.GetCurrentDirectory();
+		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "C:/tmp"));
+		Directory.SetCurrentDirectory(Application.persistentDataPath);
+		recorder.gameObject.SetActive(true);
+		recorder.screenshot = true;
+		EngineLoop.Step(Program.FrameTime);
+		var shotMode = canvas.renderMode;
+		recorder.screenshot = true;
+		Wait(0.05f);
+		foreach (var cue in new[] { "first", "second" })
+		{
+			recorder.record = true;
+			Wait(0.05f);
+			recorder.SoundFactoryEvent(AudioClip.Create(cue, 1, 1, 44100, false));
+			recorder.record = false;
+			Wait(0.05f);
+		}
+		Directory.SetCurrentDirectory(folder);
+		Assert.Equal(RenderMode.WorldSpace, shotMode);
+		Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
+		Assert.Equal(2, this.log.Where(l => l.StartsWith("ScreenCapture: ")).Distinct().Count());
+		Assert.Equal("0-second ", File.ReadAllText(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "C:/tmp")).Max()));
 	}
 
 	[Fact]
