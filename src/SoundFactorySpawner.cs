@@ -16,7 +16,8 @@ public class SoundFactorySpawner : MonoBehaviour, ISpawnable
 
 		/// <summary>
 		/// Does nothing while there is no handle. A positive fade time fades toward the target
-		/// volume. A zero fade time with destroy set removes the sound at once.
+		/// volume. A zero fade time with destroy set (the old flag or the Destroy behaviour)
+		/// removes the sound at once.
 		/// </summary>
 		public void Fade(SoundFactorySpawner spawner)
 		{
@@ -31,13 +32,13 @@ public class SoundFactorySpawner : MonoBehaviour, ISpawnable
 				spawner._handle.Fade(fadeToVolume, fadeTime, silenceBehaviour);
 			}
 			//no fade and destroy
-			else if(destroyOnSilence)
+			else if(destroyOnSilence || silenceBehaviour == SoundFactorySilenceBehaviour.Destroy)
 			{
 				spawner._handle.Remove();
 			}
 
 			//drop the handle if destroy.
-			if(destroyOnSilence)
+			if(destroyOnSilence || silenceBehaviour == SoundFactorySilenceBehaviour.Destroy)
 			{
 				spawner._handle = null;
 			}

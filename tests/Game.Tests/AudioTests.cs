@@ -189,6 +189,18 @@ public class AudioTests : EngineTest
 		spawners[1].SetActive(true);
 		Wait(0.1f);
 		Assert.Equal(new[] { "Audio: play sfxUndo", "Audio: play sfxNoMove", "Audio: play sfxNoMove", "Audio: play sfxSignOver" }, log);
+		// With the Destroy behaviour and no fade time, a disable removes the sound at once.
+		var looped = new GameObject("looped");
+		looped.SetActive(false);
+		var loopSpawner = looped.AddComponent<SoundFactorySpawner>();
+		Designer.Set(loopSpawner, "_spawnType", SoundFactorySpawnType.OnEnable);
+		Designer.Set(loopSpawner, "_audioName", "sfxForestAmbience");
+		Designer.Set(loopSpawner, "_playLoop", true);
+		MainLevelAudio.Fade(loopSpawner, "_disableFade", 0f, 0f, SoundFactorySilenceBehaviour.Destroy);
+		looped.SetActive(true);
+		var loop = looped.GetComponentInChildren<SoundFactoryInstance>();
+		looped.SetActive(false);
+		Assert.Equal(SoundFactoryInstanceState.Stopped, loop.state);
 
 		// Board sounds sit around the listener as they sit around the board's proxy listener.
 		var tile = new Vector3(2f, 0f, 1f);
