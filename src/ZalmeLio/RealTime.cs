@@ -50,9 +50,8 @@ namespace ZalmeLio
                 lastFrame = Time.frameCount;
                 lastTime = Time.realtimeSinceStartup;
             }
-            // This is frames per second since startup, not seconds per frame: 600 frames over 20 s
-            // gives 30.
-            _smoothDeltaTime = Time.frameCount / Time.realtimeSinceStartup;
+            // Seconds per frame averaged since startup: 600 frames over 20 s gives about 0.033.
+            _smoothDeltaTime = Time.realtimeSinceStartup / Time.frameCount;
         }
     }
 }

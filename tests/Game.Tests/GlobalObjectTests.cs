@@ -47,6 +47,7 @@ public class GlobalObjectTests : EngineTest
 		Wait(0.5f);
 
 		Assert.Equal(Program.FrameTime, ZalmeLio.RealTime.deltaTime, 4);
+		Assert.Equal(Program.FrameTime, ZalmeLio.RealTime.smoothDeltaTime, 4);
 		Assert.Equal(0f, Time.deltaTime);
 	}
 }
