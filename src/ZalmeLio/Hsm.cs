@@ -82,9 +82,9 @@ namespace ZalmeLio
         /// <param name="signal">Signal to send to all HSM instances.</param>
         public static void Broadcast(int signal)
         {
-            // Only machines that have been started are in the list. Stopping a machine from inside
-            // a handler during this loop changes the list while it is being walked.
-            foreach (Hsm hsm in _all)
+            // Only machines that have been started are in the list. The loop walks a copy, so a
+            // handler may stop or start machines while the signal is being sent.
+            foreach (Hsm hsm in _all.ToArray())
             {
                 hsm.PostFiFo(new HsmEvent(signal));
             }
@@ -99,7 +99,7 @@ namespace ZalmeLio
         /// <param name="eventArg">Event argument to send to all HSM instances.</param>
         public static void Broadcast<TEventArg>(int signal, TEventArg eventArg)
         {
-            foreach (Hsm hsm in _all)
+            foreach (Hsm hsm in _all.ToArray())
             {
                 hsm.PostFiFo(new HsmEvent<TEventArg>(signal, eventArg));
             }

@@ -55,5 +55,17 @@ public class LibraryTests : EngineTest
 
 		wisp.SetState(WispSignals.menuSignal);
 		Assert.Equal(8f, wisp.xDivergance);
+
+		// A broadcast reaches every started machine, also when a handler stops one on the way.
+		var first = new ZalmeLio.Hsm("first");
+		var second = new ZalmeLio.Hsm("second");
+		int heard = 0;
+		first.Root.CreateState("idle").CreateTransition(WispSignals.menuSignal, () => first.Stop());
+		second.Root.CreateState("idle").CreateTransition(WispSignals.menuSignal, () => heard++);
+		first.Start();
+		second.Start();
+		ZalmeLio.Hsm.Broadcast(WispSignals.menuSignal);
+		Assert.False(first.Active);
+		Assert.Equal(1, heard);
 	}
 }
