@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using LightProbulator;
 using UnityEngine;
@@ -588,8 +590,12 @@ public class GraphicsTests : EngineTest
 		Set(grid, "_oddColumnOffset", new Vector2(0, 0.25f));
 
 		var hidden = new GameObject("hidden");
+		var shown = new GameObject("shown");
+		shown.SetActive(false);
 		var exclusive = Inactive("exclusive").AddComponent<PlatformExclusive>();
-		exclusive.pairs = new List<PlatformExclusive.Pair> { new PlatformExclusive.Pair { gameObject = new List<GameObject> { hidden } } };
+		exclusive.pairs = new List<PlatformExclusive.Pair> {
+			new PlatformExclusive.Pair { gameObject = new List<GameObject> { hidden }, visiblePlatforms = new List<RuntimePlatform> { RuntimePlatform.Android }, showOnIOS = true },
+			new PlatformExclusive.Pair { gameObject = new List<GameObject> { shown }, visiblePlatforms = new List<RuntimePlatform> { RuntimePlatform.LinuxPlayer } } };
 
 		var platform = Inactive("platform");
 		var platformLabel = platform.AddComponent<PlatformLabel>();
@@ -620,6 +626,7 @@ public class GraphicsTests : EngineTest
 		grid.Layout();
 		Assert.Equal(new Vector3(3.5f, 0.25f, 0), items[3].transform.localPosition);
 		Assert.False(hidden.activeSelf);
+		Assert.True(shown.activeSelf);
 		// The stand-in is a desktop player.
 		Assert.Equal("Click", platformLabel.label.text);
 		Assert.Equal(TextAnchor.MiddleRight, platformLabel.label.alignment);
@@ -629,6 +636,36 @@ public class GraphicsTests : EngineTest
 		// Added to an active object, an Awake or OnEnable message posts at once.
 		InitializationMessage.Add(receiver, bbInitializationEvent.OnEnable, bbMessageDelivery.SendMessage, "Ping", "again");
 		Assert.Equal("again", log.got);
+
+		// The recorder: each screenshot of a minute has a name of its own and is shot with the canvas overridden until the
+		// frame's end; a second recording's cue file holds only its own cues. Its "C:/tmp" folder is made in the data folder.
+		var canvas = new GameObject("canvas").AddComponent<Canvas>();
+		canvas.renderMode = RenderMode.ScreenSpaceCamera;
+		var recorder = Inactive("recorder").AddComponent<RecordToSequence>();
+		recorder.canvas = canvas;
+		recorder.capture = false;
+		var folder = Directory.GetCurrentDirectory();
+		Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "C:/tmp"));
+		Directory.SetCurrentDirectory(Application.persistentDataPath);
+		recorder.gameObject.SetActive(true);
+		recorder.screenshot = true;
+		EngineLoop.Step(Program.FrameTime);
+		var shotMode = canvas.renderMode;
+		recorder.screenshot = true;
+		Wait(0.05f);
+		foreach (var cue in new[] { "first", "second" })
+		{
+			recorder.record = true;
+			Wait(0.05f);
+			recorder.SoundFactoryEvent(AudioClip.Create(cue, 1, 1, 44100, false));
+			recorder.record = false;
+			Wait(0.05f);
+		}
+		Directory.SetCurrentDirectory(folder);
+		Assert.Equal(RenderMode.WorldSpace, shotMode);
+		Assert.Equal(RenderMode.ScreenSpaceCamera, canvas.renderMode);
+		Assert.Equal(2, this.log.Where(l => l.StartsWith("ScreenCapture: ")).Distinct().Count());
+		Assert.Equal("0-second ", File.ReadAllText(Directory.GetFiles(Path.Combine(Application.persistentDataPath, "C:/tmp")).Max()));
 	}
 
 	[Fact]
