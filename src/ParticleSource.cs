@@ -183,7 +183,7 @@ public class ParticleSource : MonoBehaviour
       if(_emissionEnabled)
       {
         // Re-enabling restarts the emission timeline.
-        _startTime = Time.time;
+        _startTime = 0f;
       }
     }
   }
@@ -244,6 +244,10 @@ public class ParticleSource : MonoBehaviour
         break;
       case 2: 
         _matrix = Matrix4x4.identity;
+        break;
+      default:
+        // The previous offset is taken out; it is applied again below.
+        _matrix.m03 = _matrix.m13 = _matrix.m23 = 0f;
         break;
     }
     
@@ -363,7 +367,7 @@ public class ParticleSource : MonoBehaviour
   
   void Update()
   {
-    UpdateSystem(Time.deltaTime);
+    UpdateSystem(useUnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime);
 
     // In the editor the particle system is stepped by hand so emission shows without play mode.
     if (!Application.isPlaying && system != null)

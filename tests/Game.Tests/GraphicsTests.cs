@@ -248,6 +248,16 @@ public class GraphicsTests : EngineTest
 		for (int i = 0; i < 3; i++)
 			Assert.Equal(-10 + i * 0.5f, particles[2 - i].position.x, 4);
 
+		// On unscaled time a source keeps emitting while the game is paused.
+		source.emissionByDistance = 0;
+		source.emission = 30;
+		source.useUnscaledTime = true;
+		Time.timeScale = 0;
+		system.Clear();
+		Wait(1f);
+		Time.timeScale = 1;
+		Assert.InRange(system.GetParticles(particles), 28, 30);
+
 		// Emission follows its switch; sizes follow the distance to the camera.
 		var emission = system.emission;
 		emission.enabled = false;
