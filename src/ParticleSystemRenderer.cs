@@ -31,7 +31,7 @@ public class ParticleSystemRenderer : MonoBehaviour {
 		for (int i = 0; i < count; i++) {
 			tris[i * 6 + 0] = i*4 + 0;
 			tris[i * 6 + 1] = i*4 + 0 + 2;
-			tris[i * 6 + 2] = i*4 + 0 + 3;
+			tris[i * 6 + 2] = i*4 + 0 + 1;
 			tris[i * 6 + 3] = i*4 + 0+1;
 			tris[i * 6 + 4] = i*4 + 0+2;
 			tris[i * 6 + 5] = i*4 + 0+3;
