@@ -196,9 +196,7 @@ public class SpinMotion : MonoBehaviour
 	/// </summary>
 	public void Stop()
 	{
-		// Restores world rotation from a value captured as a local rotation. The two only match
-		// when the parent has no rotation.
-		transform.rotation = originalRotation;
+		transform.localRotation = originalRotation;
 		playing = false;
 	}
 	

@@ -509,6 +509,10 @@ public class GraphicsTests : EngineTest
 
 		Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), spin.transform.rotation) < 0.5f);
 		Assert.True(Quaternion.Angle(Quaternion.AngleAxis(Time.time * 45, Vector3.up), motion.transform.rotation) < 0.01f);
+		// Stopped under a turned parent, the spin returns to its own starting pose.
+		motion.transform.SetParent(driver, false);
+		motion.Stop();
+		Assert.True(Quaternion.Angle(Quaternion.identity, motion.transform.localRotation) < 0.01f);
 		Assert.True(Quaternion.Angle(Quaternion.Euler(-30, 40, 0), driven.transform.rotation) < 0.01f);
 		Assert.Equal(new Vector3(1, 2, 2), copier.transform.position);
 		Assert.True(Quaternion.Angle(Quaternion.identity, level.rotation) < 0.01f);
