@@ -108,6 +108,7 @@ public class CameraFade : MonoBehaviour
 			case CameraFadeAction.FadeOutOnAwake:
 				FadeOut(initColour, initDelay, initDuration, null);
 				break;
+			case CameraFadeAction.BlockOnAwake:
 			case CameraFadeAction.Managed:
 				break;
 			case CameraFadeAction.None:

@@ -621,6 +621,9 @@ public class GraphicsTests : EngineTest
 		platformLabel.desktopPivot = TextAnchor.MiddleRight;
 		platform.AddComponent<ScaleByPlatform>().desktopScale = 0.8f;
 
+		var fade = Inactive("fade").AddComponent<CameraFade>();
+		fade.awakeAction = CameraFadeAction.BlockOnAwake;
+
 		var receiver = Inactive("receiver");
 		var log = receiver.AddComponent<Receiver>();
 		var message = receiver.AddComponent<InitializationMessage>();
@@ -628,7 +631,7 @@ public class GraphicsTests : EngineTest
 		message.message = "Ping";
 		message.messageParameter = "hello";
 
-		foreach (var go in new[] { grid.gameObject, exclusive.gameObject, platform, receiver })
+		foreach (var go in new[] { grid.gameObject, exclusive.gameObject, platform, fade.gameObject, receiver })
 			go.SetActive(true);
 		Wait(0.05f);
 
@@ -643,6 +646,8 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(0.8f * Vector3.one, platform.transform.localScale);
 		Assert.Equal("hello", log.got);
 		Assert.Null(receiver.GetComponent<InitializationMessage>());
+		// A fade that blocks on awake still blocks after its Start.
+		Assert.Equal(Color.black, (Color)typeof(CameraFade).GetField("_fadeColour", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fade));
 	}
 
 	[Fact]
