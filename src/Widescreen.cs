@@ -5,9 +5,9 @@ using UnityEngine;
 public class Widescreen : MonoBehaviour
 {
 	/// <summary>
-	/// Registry of live instances; entries are added on enable and never removed.
+	/// Registry of live instances; entries are added on enable and removed on destroy.
 	/// </summary>
-	public static List<Widescreen> widescreens { get; protected set; }
+	public static List<Widescreen> widescreens { get; protected set; } = new List<Widescreen>();
 
 	public static bool Wide
 	{
@@ -19,7 +19,6 @@ public class Widescreen : MonoBehaviour
 		{
 			// Stored as 1 or 0; any positive stored value reads as wide.
 			PlayerPrefs.SetInt("widescreen", value ? 1 : 0);
-			// Throws if set before any Widescreen has been enabled, since the list is still null.
 			foreach (Widescreen widescreen in widescreens)
 			{
 				widescreen.Validate();
@@ -38,6 +37,11 @@ public class Widescreen : MonoBehaviour
 			widescreens.Add(this);
 		}
 		Validate();
+	}
+
+	private void OnDestroy()
+	{
+		widescreens.Remove(this);
 	}
 
 	private void Validate()

@@ -51,6 +51,12 @@ public class MenuTests : EngineTest
 	[Fact]
 	public void TheOptionsTogglesPersistAndClearingProgressAsksFirst()
 	{
+		// A widescreen toggle changed before any Widescreen camera has woken stores the setting.
+		var toggle = new GameObject("toggle").AddComponent<Toggle>();
+		toggle.gameObject.AddComponent<WidescreenToggle>();
+		toggle.isOn = true;
+		Assert.True(Widescreen.Wide);
+		toggle.isOn = false;
 		MainMenu();
 		Run("click buttonOptions", "wait 1", "click fullscreenToggle", "click widescreenToggle");
 		EngineLoop.Reset();
