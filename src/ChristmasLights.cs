@@ -98,8 +98,9 @@ public class ChristmasLights : MonoBehaviour {
 				}
 			}
 		}
-		// Dropping the mesh forces a rebuild, since the quad count may have changed.
+		// Dropping the mesh and the point list forces a rebuild, since the quad count may have changed.
 		mesh = null;
+		points = null;
 		UpdateMesh();
 	}
 
@@ -127,8 +128,7 @@ public class ChristmasLights : MonoBehaviour {
 		{
 			points = new List<Vector3>();
 		}
-		// The flat point list is filled once and never refreshed, so edits to lightPositions after
-		// the first update are not picked up at runtime.
+		// The flat point list is filled once, and again after OnValidate drops it.
 		if(points.Count == 0)
 		{
 			for(int i = 0; i < lights.Length; i++)

@@ -111,6 +111,17 @@ public class MetaTests : EngineTest
 		var baubles = Child(woods, "baubles");
 		Assert.Equal(baubles.GetComponent<ChristmasBaubles>().baubles.SelectMany(b => b.points).Select(p => p.position),
 			baubles.GetComponent<ParticleEmitter>().particles.Select(p => p.position));
+		// The baubles chase: a set shows at full brightness in its phase and dimmed in the others.
+		var shades = new HashSet<Color>();
+		for (int i = 0; i < 90; i++, Wait(1 / 60f))
+			shades.Add(baubles.GetComponent<ParticleEmitter>().particles[0].color);
+		Assert.Equal(new HashSet<Color> { Color.yellow, Color.Lerp(Color.yellow, Color.black, 0.5f) }, shades);
+		// A light added to a set in the inspector gets its quad.
+		var set = Child(woods, "lights").GetComponent<ChristmasLights>().lights[0];
+		set.lightPositions = set.lightPositions.Append(Vector3.up).ToArray();
+		Child(woods, "lights").SendMessage("OnValidate");
+		Wait(0.02f);
+		Assert.Equal(9 * 4, Child(woods, "lights").GetComponent<MeshFilter>().sharedMesh.vertexCount);
 
 		Arena.Instance.SetSeason((int)Arena.Season.Spring);
 		Wait(0.5f);
