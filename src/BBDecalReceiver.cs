@@ -94,6 +94,7 @@ public class BBDecalReceiver : MonoBehaviour{
 	}
 	public void UpdateDecals(){
 		if(_decals != null){
+			_decals.RemoveAll(delegate(BBDecalBase decal){return decal == null;});
 			for(int i=0;i<_decals.Count;i++){
 				_decals[i].CalculateDecal();
 			}
@@ -129,6 +130,7 @@ public class BBDecalReceiver : MonoBehaviour{
 		}
 		
 		if(_sharedMesh != null && _decals != null){
+			_decals.RemoveAll(delegate(BBDecalBase decal){return decal == null;});
 			_decals.ForEach(
 			delegate(BBDecalBase decal){
 				decal.CalculateDecal();
