@@ -59,21 +59,14 @@ public class BBDecalCylinder : BBDecalBase
 			// even if every corner lies to one side.
 			Bounds b = new Bounds(transform.position, Vector3.zero);
 
-			Vector3 off = CenterOffset;
-			// The x offset is negated and both are halved, so CenterOffset (-1,0) moves the box
-			// half a unit toward +x before scaling by radius.
-			off.x *= -.5f;
-			off.y *= .5f;
-			off.z = 0;
-
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3( .5f,  .5f,  0))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3(-.5f,  .5f,  0))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3(-.5f, -.5f,  0))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3( .5f, -.5f,  0))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3( .5f,  .5f,  1))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3(-.5f,  .5f,  1))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3(-.5f, -.5f,  1))));
-			b.Encapsulate(transform.TransformPoint(Scale(off + new Vector3( .5f, -.5f,  1))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3( .5f,  .5f,  0))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3(-.5f,  .5f,  0))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3(-.5f, -.5f,  0))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3( .5f, -.5f,  0))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3( .5f,  .5f,  1))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3(-.5f,  .5f,  1))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3(-.5f, -.5f,  1))));
+			b.Encapsulate(transform.TransformPoint(Scale(new Vector3( .5f, -.5f,  1))));
 
 			return b;
 		}
@@ -303,8 +296,8 @@ public class BBDecalCylinder : BBDecalBase
 		// settles over up to 20 passes.
 		for (int iterations=0; iterations < 20; iterations++)
 		{
-			// A rebuild that leaves no mesh ends the alignment early.
-			if (decalMesh == null)
+			// A rebuild that leaves no mesh, or an empty one, ends the alignment early.
+			if (decalMesh == null || decalMesh.vertexCount == 0)
 				return;
 
 			Vector3[] normals = decalMesh.normals;

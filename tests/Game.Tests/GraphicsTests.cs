@@ -127,6 +127,15 @@ public class GraphicsTests : EngineTest
 		edgeGo.AddComponent<MeshFilter>().sharedMesh = Quad(0);
 		edgeGo.AddComponent<MeshRenderer>();
 		Assert.True(edgeGo.AddComponent<BBDecalReceiver>().Test(cylinder));
+		// The data's centre offset moves neither the clip box nor the bounds.
+		var offsetData = ScriptableObject.CreateInstance<BBDecalData>();
+		offsetData.centerOffset = Vector2.right;
+		Set(cylinder, "decalData", offsetData);
+		Assert.True(edgeGo.GetComponent<BBDecalReceiver>().Test(cylinder));
+		// Aligning a cylinder that catches no triangle leaves its rotation as it was.
+		cylinder.transform.rotation = Quaternion.Euler(0, 90, 0);
+		cylinder.AlignAndRecalculate();
+		Assert.Equal(Quaternion.Euler(0, 90, 0), cylinder.transform.rotation);
 
 		// A lightmapped decal is drawn by a fragment carrying the receiver's lightmap.
 		receiverRenderer.lightmapIndex = 2;
