@@ -72,6 +72,7 @@ public class BBDecalFreeForm : BBDecalBase
 		points[1] = new Vector3(1.0f, -1.0f, 0.0f);
 		points[2] = new Vector3(1.0f, 1.0f, 0.0f);
 		points[3] = new Vector3(-1.0f, 1.0f, 0.0f);
+		Points = points;
 	}
 
 	public override void CalculateLocalDecal()
@@ -171,9 +172,9 @@ public class BBDecalFreeForm : BBDecalBase
 				for (int j2=0; j2 < 3; j2++)
 				{
 					// Corners 0,1,3,2 are read as a bilinear quad, so this mapping follows only
-					// the first four points; where the inverse fails u,v falls back to local x,y
-					// shifted by 0.5.
-					if(BBDecalFunctions.InverseBilerp(points[0], points[1], points[3], points[2], verts[i*3 + j2], out uv0, out lr) > 0)
+					// the first four points; with fewer points, or where the inverse fails, u,v
+					// falls back to local x,y shifted by 0.5.
+					if(points.Length > 3 && BBDecalFunctions.InverseBilerp(points[0], points[1], points[3], points[2], verts[i*3 + j2], out uv0, out lr) > 0)
 					{
 						uv[i*3 + j2] = uv1Transform.TransformUV(uv0);
 					}
@@ -213,7 +214,7 @@ public class BBDecalFreeForm : BBDecalBase
 			{
 				for (int j=0; j < 3; j++)
 				{
-					if(BBDecalFunctions.InverseBilerp(points[0], points[1], points[3], points[2], verts[i*3 + j], out uv0, out lr) > 0)
+					if(points.Length > 3 && BBDecalFunctions.InverseBilerp(points[0], points[1], points[3], points[2], verts[i*3 + j], out uv0, out lr) > 0)
 					{
 						uv2[i*3 + j] = uv2Transform.TransformUV(uv0);
 					}

@@ -149,6 +149,11 @@ public class GraphicsTests : EngineTest
 		// A free-form decal maps its quad by inverse bilinear coordinates.
 		var freeForm = new GameObject("free").AddComponent<BBDecalFreeForm>();
 		Set(freeForm, "targetMeshes", new List<BBDecalReceiver> { receiver });
+		// Reset, as the editor runs it on a new component, leaves the default 2x2 square to build from.
+		typeof(BBDecalFreeForm).GetMethod("Reset", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(freeForm, null);
+		freeForm.CalculateDecal();
+		mesh = freeForm.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(4f, Area(mesh.vertices, mesh.triangles, out _), 3);
 		freeForm.Points = new[] { new Vector3(-1, -1), new Vector3(1, -1), new Vector3(1, 1), new Vector3(-1, 0.5f) };
 		mesh = freeForm.GetComponent<MeshFilter>().sharedMesh;
 		v = mesh.vertices;
@@ -159,6 +164,11 @@ public class GraphicsTests : EngineTest
 			Assert.Equal(s, mesh.uv[i].x, 3);
 			Assert.Equal(v[i].y, Mathf.Lerp(-1, Mathf.Lerp(0.5f, 1, s), t), 3);
 		}
+		// Three points make no quad: u,v fall back to local x,y shifted by a half.
+		freeForm.Points = new[] { new Vector3(-1, -1), new Vector3(1, -1), new Vector3(0, 1) };
+		mesh = freeForm.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(2f, Area(mesh.vertices, mesh.triangles, out _), 3);
+		Assert.True((new Vector2(mesh.vertices[0].x + 0.5f, mesh.vertices[0].y + 0.5f) - mesh.uv[0]).magnitude < 1e-4f);
 	}
 
 	[Fact]
