@@ -64,7 +64,7 @@ namespace LightProbulator
         protected override bool RemoveProbe(ProbePointData point)
         {
             Vector3 point_world = (Vector3)point;
-            Vector3 point_local = transform.InverseTransformPoint(point_world);
+            Vector3 point_local = transform.InverseTransformPoint(point_world) - _center;
 
             Vector3 p1 = Vector3.up * height * 0.5f;
             Vector3 p0 = Vector3.down * height * 0.5f;
@@ -84,7 +84,7 @@ namespace LightProbulator
             float r = _radius1;
             if (_isCone == true)
             {
-                r = Lerp(_radius1, _radius2, _coneCurve.Evaluate(t));
+                r = Lerp(_radius2, _radius1, _coneCurve.Evaluate(1f - t));
             }
 
             return (p - point_local).magnitude <= r;

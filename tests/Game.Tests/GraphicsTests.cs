@@ -852,5 +852,14 @@ public class GraphicsTests : EngineTest
 		var rings = cylinder.UpdateProbePositions();
 		Assert.Equal(2 * (7 + 4) + 2, rings.Count);
 		Assert.All(rings, p => Assert.Equal(1f, Mathf.Abs(p.position.y), 4));
+		// Removal tests the volume the probes are placed in: moved by the centre offset, the cone's radius
+		// following its profile (bottom radius2 3, top radius1 1, curve s*s: 2.5 at mid-height).
+		bool Removes(Vector3 p) => (bool)typeof(ProbeCylinder).GetMethod("RemoveProbe", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cylinder, new object[] { (ProbePointData)p });
+		Set(cylinder, "_center", new Vector3(0, 0, 5));
+		cylinder.isCone = true;
+		cylinder.radius2 = 3;
+		cylinder.coneCurve = new AnimationCurve(new Keyframe(0, 0, 0, 0), new Keyframe(1, 1, 2, 2));
+		Assert.True(Removes(new Vector3(2, 0, 5)));
+		Assert.False(Removes(Vector3.zero));
 	}
 }
