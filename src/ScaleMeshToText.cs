@@ -108,6 +108,7 @@ public class ScaleMeshToText : MonoBehaviour {
     private string text = null;
 
     void UpdateScale() {
+        if(sharedMesh == null) return;
         text = textMesh.text;
 
         Vector3[] newVertices = sharedMesh.vertices;
@@ -119,7 +120,7 @@ public class ScaleMeshToText : MonoBehaviour {
         size = Mathf.Clamp(bounds.size.x, xMin * 2, xMax * 2);
 
         ratio = size / (range * transform.localScale.x);
-        diff = size - range * transform.localScale.x;
+        diff = size / transform.localScale.x - range;
 
         Bounds _bound = new Bounds(newVertices[0], Vector3.zero);
         for(int i = 0; i < newVertices.Length; i++) {

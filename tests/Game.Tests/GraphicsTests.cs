@@ -439,6 +439,9 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(new[] { -5f, -2f, 0f, 2f, 5f }, Fit(16));
 		Assert.Equal(new[] { -6f, -2.5f, 0f, 2.5f, 6f }, Fit(40));
 		Assert.Equal(new Vector3(12, 1, 0), label.GetComponent<BoxCollider>().size);
+		// At x scale 2 the caps stay a unit beyond the ratio-scaled middle.
+		label.transform.localScale = new Vector3(2, 1, 1);
+		Assert.Equal(new[] { -2.5f, -0.75f, 0f, 0.75f, 2.5f }, Fit(12));
 
 		// UIAmbientShadow puts a band, opaque at the polygon and clear at the radius, under the graphic.
 		var ui = new GameObject("panel", typeof(RectTransform));
