@@ -27,6 +27,8 @@ public class LineSegments : MonoBehaviour {
 		
 		public void WriteToMesh (Mesh mesh)
 		{
+			mesh.Clear ();
+			
 			mesh.vertices = vertices;
 			mesh.triangles = triangles;
 			mesh.uv = uv;

@@ -20,7 +20,21 @@ namespace UnityEngine
 			return array == null ? new T[0] : (T[])array.Clone();
 		}
 
-		public Vector3[] vertices { get { return Copy(_vertices); } set { _vertices = Copy(value); } }
+		public Vector3[] vertices
+		{
+			get { return Copy(_vertices); }
+			set
+			{
+				// As Unity, a vertex array smaller than the triangles reference is refused.
+				foreach (int i in triangles)
+					if (i >= (value == null ? 0 : value.Length))
+					{
+						Debug.LogError("Mesh.vertices is too small. The supplied vertex array has less vertices than are referenced by the triangles array.");
+						return;
+					}
+				_vertices = Copy(value);
+			}
+		}
 		public Vector3[] normals { get { return Copy(_normals); } set { _normals = Copy(value); } }
 		public Vector4[] tangents { get { return Copy(_tangents); } set { _tangents = Copy(value); } }
 		public Vector2[] uv { get { return Copy(_uv); } set { _uv = Copy(value); } }
