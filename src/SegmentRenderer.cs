@@ -141,7 +141,7 @@ public class SegmentRenderer : MonoBehaviour {
 		UpdateMesh ();
 	}
 	
-	void OnPreRender ()
+	void OnWillRenderObject ()
 	{
 		Debug.Log(Camera.current);
 		if (_constantUpdate) UpdateMesh ();
@@ -224,7 +224,7 @@ public class SegmentRenderer : MonoBehaviour {
 		float totalLength = 0;
 		float segLength = segment.Length;
 		Vector3 cameraPos = Vector3.zero;
-		if (segment.normalMethod == SegmentNormal.Camera && Camera.current != null) cameraPos = Camera.current.transform.position;
+		if (segment.normalMethod == SegmentNormal.Camera && Camera.current != null) cameraPos = transform.InverseTransformPoint (Camera.current.transform.position);
 		
 		for (int i = 0; i < points.Length; i++) {
 		

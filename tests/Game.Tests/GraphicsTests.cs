@@ -221,6 +221,16 @@ public class GraphicsTests : EngineTest
 		lines.enabled = false;
 		lines.enabled = true;
 		Assert.Equal(4, lineGo.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+
+		// A camera-facing strip is rebuilt as each camera renders it, facing that camera from where the object stands.
+		segment.normalMethod = SegmentNormal.Camera;
+		strip.UpdateMesh();
+		go.transform.position = new Vector3(0, 0, 10);
+		go.transform.rotation = Quaternion.Euler(0, 180, 0);
+		Wait(0.02f);
+		mesh = go.GetComponent<MeshFilter>().sharedMesh;
+		Assert.Equal(-0.5f, mesh.vertices[0].y, 4);
+		Assert.Equal(0.5f, mesh.vertices[1].y, 4);
 	}
 
 	[Fact]

@@ -225,7 +225,8 @@ namespace UnityEngine
 					c.Step();
 		}
 
-		/// <summary>The render pass draws nothing, but each enabled camera's scripts get OnPreRender and OnPostRender.</summary>
+		/// <summary>The render pass draws nothing, but for each enabled camera the scripts beside an enabled renderer get
+		/// OnWillRenderObject, and the camera's scripts OnPreRender and OnPostRender.</summary>
 		static void Render()
 		{
 			foreach (Camera camera in FindObjects(typeof(Camera)))
@@ -233,6 +234,11 @@ namespace UnityEngine
 				if (!camera.enabled)
 					continue;
 				Camera.current = camera;
+				foreach (Renderer renderer in FindObjects(typeof(Renderer)))
+					if (renderer.enabled)
+						foreach (var c in renderer.gameObject.components.ToArray())
+							if (c.enableCalled && !c.destroyed)
+								Messages.Run(c, "OnWillRenderObject");
 				foreach (var message in new[] { "OnPreRender", "OnPostRender" })
 					foreach (var c in camera.gameObject.components.ToArray())
 						if (c.enableCalled && !c.destroyed)
