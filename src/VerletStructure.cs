@@ -91,11 +91,13 @@ public class VerletStructure : MonoBehaviour {
 			// Each end moves in proportion to its own mass share, so a point of mass 0 never
 			// moves. Example: masses 1 and 1, rest length 1, current length 2 gives correction
 			// 0.25. Each end then moves 0.5 of the 2-unit vector, which restores length 1. A
-			// current length of 0 divides by zero.
-			float correction = (currentLength - length) / (currentLength * (verlet.points[index1].mass + verlet.points[index2].mass));
+			// current length of 0 divides by zero. A pinned mass below zero counts as 0.
+			float mass1 = Mathf.Max (verlet.points[index1].mass, 0);
+			float mass2 = Mathf.Max (verlet.points[index2].mass, 0);
+			float correction = (currentLength - length) / (currentLength * (mass1 + mass2));
 			
-			verlet.points[index1].pos += verlet.points[index1].mass * p1p2 * correction;
-			verlet.points[index2].pos -= verlet.points[index2].mass * p1p2 * correction;
+			verlet.points[index1].pos += mass1 * p1p2 * correction;
+			verlet.points[index2].pos -= mass2 * p1p2 * correction;
 			
 			// Runs after every resolve, so with several iterations it fires iterations times per
 			// step.
