@@ -293,7 +293,7 @@ public class BBDecalOrthogonal : BBDecalBase
 
 		for (int iterations=0; iterations < 20; iterations++)
 		{
-			if (decalMesh == null)
+			if (decalMesh == null || decalMesh.vertexCount == 0)
 				return;
 
 			// The loop uses the mesh's normals after welding and offset, rebuilt on each pass.
