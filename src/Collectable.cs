@@ -361,6 +361,6 @@ public class Collectable : MonoBehaviour, IVariable
 		this.collected = false;
 		this.collectedOn = -1;
 		this.InTransition = false;
-		Messenger.AddListener< MessageSetQuality >( HandleSetSeason );
+		Messenger.AddListener< MessageSetSeason >( HandleSetSeason );
 	}
 }

@@ -45,9 +45,13 @@ public class RandomActive : MonoBehaviour {
 		}
 
 		List<GameObject> sortedList = new List<GameObject>(gameObjects.ToArray());
-		sortedList.Sort(delegate(GameObject x, GameObject y){ 
-			return Random.Range(-1,2);
-		});
+		for(int i = sortedList.Count - 1; i > 0; --i)
+		{
+			int j = Random.Range(0, i + 1);
+			GameObject swap = sortedList[i];
+			sortedList[i] = sortedList[j];
+			sortedList[j] = swap;
+		}
 
 		// Both bounds are inclusive because maxActive + 1 is used with the integer Range.
 		int activeCount = Random.Range (minActive, maxActive + 1);

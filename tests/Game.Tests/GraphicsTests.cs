@@ -679,6 +679,29 @@ public class GraphicsTests : EngineTest
 		}
 		Assert.Equal(new HashSet<int> { 1, 2, 3 }, counts);
 		Assert.Equal(3, picks.Count);
+		// Each child is as likely to be drawn, here on each enable.
+		var drawn = new int[4];
+		for (int i = 0; i < 400; i++)
+		{
+			random.enabled = false;
+			random.enabled = true;
+			for (int c = 0; c < 4; c++)
+				drawn[c] += random.gameObjects[c].activeSelf ? 1 : 0;
+		}
+		Assert.All(drawn, n => Assert.InRange(n, 170, 230));
+
+		// A collected berry shows its variant from the new season's set.
+		var berry = new GameObject("berry").AddComponent<Collectable>();
+		var summer = new GameObject("summer").AddComponent<MeshRenderer>();
+		var winter = new GameObject("winter").AddComponent<MeshRenderer>();
+		berry.defaultVariants = new Renderer[] { summer };
+		berry.seasonalVariants = new[] { new Collectable.SeasonalVariants { season = Arena.Season.Winter, renderers = new Renderer[] { winter } } };
+		Wait(0.1f);
+		berry.collected = true;
+		berry.SetVariant(0);
+		ProfileController<Profiles, Profile>.CurrentProfile.UnlockTheme((int)Arena.Season.Winter);
+		Arena.Instance.SetSeason((int)Arena.Season.Winter);
+		Assert.True(winter.enabled && !summer.enabled);
 
 		// A star counter shows the profile's total when it wakes and, while active, when told.
 		var stars = ProfileController<Profiles, Profile>.CurrentProfile.stars;
