@@ -57,8 +57,8 @@ public class HexBeast : HexTile, IVariable {
 				found = true;
 		}
 		// A distractor that is no longer adjacent is forgotten, so the next matching neighbour can
-		// take its place.
-		if(!found)
+		// take its place; a beast still disabled (a permanent one) keeps it to face in Rotate.
+		if(!found && !_disabled)
 			distractor = null;
 		
 		foreach(HexTile t in _adjacent) {

@@ -72,6 +72,15 @@ public class PlayTests : EngineTest
 		Assert.Equal(27, Cell(Tile("Girl")));
 		Assert.Equal(Tile("Girl").transform.position, Tile("Girl").graphic.transform.position);
 
+		// A bear made to stay distracted eats its hive and stays calm after the hive is moved away, and may move on.
+		EngineLoop.Reset();
+		PlayerPrefs.DeleteKey("Profile00");
+		MainMenu((26, "Bear"), (27, "Hive"), (28, "Sprite"), (0, "Girl"), (7, "Cottage"));
+		ObjectRegistry.GetPrefab("Bear", 0).GetComponent<HexBeast>().permanentDistract = true;
+		Run("click buttonStart", "wait 2", "tile 27", "wait 1", "tile 26", "wait 1");
+		Assert.Equal(27, Cell(Tile("Bear")));
+		Assert.True(Tile("Bear").disabled);
+
 		// A beast may not move next to a campfire. Each board starts without the last one's saved
 		// moves, which would otherwise be offered for resuming.
 		EngineLoop.Reset();
