@@ -217,7 +217,7 @@ public class Bubble : MonoBehaviour
 	{
 		// A click on a selectable UI element does not close the bubble, so buttons under it still
 		// work.
-		if(_clickToClose && UserInput.Down() && !BubbleController.Instance.RaycastUI(UserInput.Position()))
+		if(_clickToClose && UserInput.Down() && (BubbleController.Instance == null || !BubbleController.Instance.RaycastUI(UserInput.Position())))
 		{
 			Close();
 		}

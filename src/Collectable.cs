@@ -169,11 +169,11 @@ public class Collectable : MonoBehaviour, IVariable
 		screen.z = finalPosition.z;
 		this.graphic.transform.position = screen;
 
-		// Swapping x and y gives a vector perpendicular to the flight line (up to sign), used to
-		// bow the path sideways.
+		// Swapping x and y and negating the new x gives a vector perpendicular to the flight line,
+		// used to bow the path sideways.
 		Vector3 distance = screen - this.graphic.transform.parent.position;
 		distance.z = distance.x;
-		distance.x = distance.y;
+		distance.x = -distance.y;
 		distance.y = distance.z;
 		distance.z = 0;
 
@@ -311,8 +311,6 @@ public class Collectable : MonoBehaviour, IVariable
 				"time", 0.5f, 
 				"easetype", iTween.EaseType.easeOutElastic
 			) );
-		
-		this.StartCoroutine( "LostSound" );
 		
 		this.LostSound();
 	}

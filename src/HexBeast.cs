@@ -124,7 +124,7 @@ public class HexBeast : HexTile, IVariable {
 		if(state == string.Empty && exclamation != null) {
 			// An empty state recycles the exclamation. Permanent beasts never spawn one.
 			ObjectFactory.Recycle(exclamation.gameObject);
-		} else if(!permanentDistract) {
+		} else if(state != string.Empty && !permanentDistract) {
 			// A new exclamation is spawned only when none is live, so repeated calls do not stack
 			// markers.
 			if(exclamation == null || exclamation.state != ObjectFactoryInstanceState.Spawned) {

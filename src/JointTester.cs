@@ -40,10 +40,10 @@ public class JointTester : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-        if (Input.GetKey(KeyCode.R))
+        if (Input.GetKeyDown(KeyCode.R))
         {
-            // GetKey is true every frame the key is held, so holding R or A flips the state once
-            // per frame.
+            // GetKeyDown is true only on the frame the key goes down, so each press of R or A flips
+            // the state once.
             _animator.SetBool("useRotation", _useRotation = !_useRotation);
         }
         if (Input.GetKey(KeyCode.S))
@@ -54,7 +54,7 @@ public class JointTester : MonoBehaviour {
             _target.transform.position = _position;
             _target.transform.rotation = _rotation * Quaternion.Euler(_offsetRotation);
         }
-        if (Input.GetKey(KeyCode.A))
+        if (Input.GetKeyDown(KeyCode.A))
         {
             _animator.enabled = !_animator.enabled;
         }
@@ -75,7 +75,10 @@ public class JointTester : MonoBehaviour {
     {
         // Reparents in the editor so the child stays under this object while editing; Awake
         // detaches it again at runtime.
-        _child.SetParent(transform);
+        if (_child != null)
+        {
+            _child.SetParent(transform);
+        }
     }
 
     [SerializeField]

@@ -43,6 +43,7 @@ public class SpawnOnce : MonoBehaviour
 		// if no delay, do instance, destruct and return from here
 		if(delay == 0 && delayVarience == 0)
 		{
+			spawned = true;
 			Instantiate(origional, transform.position, transform.rotation);
 			
 			bbGameObjectUtility.Destruct(this,destructMode);
