@@ -57,8 +57,8 @@ public class HexBeast : HexTile, IVariable {
 				found = true;
 		}
 		// A distractor that is no longer adjacent is forgotten, so the next matching neighbour can
-		// take its place.
-		if(!found)
+		// take its place; a beast still disabled (a permanent one) keeps it to face in Rotate.
+		if(!found && !_disabled)
 			distractor = null;
 		
 		foreach(HexTile t in _adjacent) {
@@ -124,7 +124,7 @@ public class HexBeast : HexTile, IVariable {
 		if(state == string.Empty && exclamation != null) {
 			// An empty state recycles the exclamation. Permanent beasts never spawn one.
 			ObjectFactory.Recycle(exclamation.gameObject);
-		} else if(!permanentDistract) {
+		} else if(state != string.Empty && !permanentDistract) {
 			// A new exclamation is spawned only when none is live, so repeated calls do not stack
 			// markers.
 			if(exclamation == null || exclamation.state != ObjectFactoryInstanceState.Spawned) {
