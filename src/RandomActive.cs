@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
 
 public class RandomActive : MonoBehaviour {
 	public List<GameObject> gameObjects;
@@ -45,13 +46,7 @@ public class RandomActive : MonoBehaviour {
 		}
 
 		List<GameObject> sortedList = new List<GameObject>(gameObjects.ToArray());
-		for(int i = sortedList.Count - 1; i > 0; --i)
-		{
-			int j = Random.Range(0, i + 1);
-			GameObject swap = sortedList[i];
-			sortedList[i] = sortedList[j];
-			sortedList[j] = swap;
-		}
+		sortedList = sortedList.OrderBy(x => Random.value).ToList();
 
 		// Both bounds are inclusive because maxActive + 1 is used with the integer Range.
 		int activeCount = Random.Range (minActive, maxActive + 1);
