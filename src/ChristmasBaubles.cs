@@ -84,8 +84,8 @@ public class ChristmasBaubles : MonoBehaviour
 			{
 				particles[i] = new Particle();
 				particles[i].position = pt.position;
-				// The current set shows at full brightness; the others are dimmed to half toward black.
-				particles[i].color = System.Array.IndexOf(baubles, bauble) == currentSet ? bauble.color * brightness : Color.Lerp(bauble.color, Color.black, 0.5f);
+				// The current set shows at its brightness; the others are dimmed to half toward black.
+				particles[i].color = bauble == baubles[currentSet] ? bauble.color * brightness : Color.Lerp(bauble.color, Color.black, 0.5f);
 				particles[i].energy = 1;
 				particles[i].size = baubleSize;
 				i++;
