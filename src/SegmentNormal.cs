@@ -7,7 +7,6 @@ public enum SegmentNormal
     /// The normal is generated such that the quad will face the camera.
     /// </summary>
     CameraDirection,
-    Camera = CameraDirection,
     /// <summary>
     /// The normal is generated as the transform's forward direction.
     /// </summary>

@@ -169,7 +169,7 @@ public class SegmentRenderer : MonoBehaviour {
 		foreach (Segment segment in segments) {
 			if (segment.enabled && segment.segmentPoints.Length >= 2) 
 				UpdateSegment (segment, generated);
-			if (segment.normalMethod == SegmentNormal.Camera) _constantUpdate = true;
+			if (segment.normalMethod == SegmentNormal.CameraDirection) _constantUpdate = true;
 		}
 		
 		//Set Mesh
@@ -224,7 +224,7 @@ public class SegmentRenderer : MonoBehaviour {
 		float totalLength = 0;
 		float segLength = segment.Length;
 		Vector3 cameraPos = Vector3.zero;
-		if (segment.normalMethod == SegmentNormal.Camera && Camera.current != null) cameraPos = transform.InverseTransformPoint (Camera.current.transform.position);
+		if (segment.normalMethod == SegmentNormal.CameraDirection && Camera.current != null) cameraPos = transform.InverseTransformPoint (Camera.current.transform.position);
 		
 		for (int i = 0; i < points.Length; i++) {
 		
@@ -280,7 +280,7 @@ public class SegmentRenderer : MonoBehaviour {
 			//Set Normal
 			if (segment.normal.magnitude == 0) segment.normal = Vector3.forward;
 			
-			if (segment.normalMethod == SegmentNormal.Camera) {
+			if (segment.normalMethod == SegmentNormal.CameraDirection) {
 				normal = -((Vector3)points[i]-cameraPos).normalized;
 				
 				//Determine width mod

@@ -225,7 +225,7 @@ public class GraphicsTests : EngineTest
 		Assert.Equal(4, lineGo.GetComponent<MeshFilter>().sharedMesh.vertexCount);
 
 		// A camera-facing strip is rebuilt as each camera renders it, facing that camera from where the object stands.
-		segment.normalMethod = SegmentNormal.Camera;
+		segment.normalMethod = SegmentNormal.CameraDirection;
 		strip.UpdateMesh();
 		go.transform.position = new Vector3(0, 0, 10);
 		go.transform.rotation = Quaternion.Euler(0, 180, 0);
