@@ -299,7 +299,7 @@ public class SegmentRenderer : MonoBehaviour {
 			tangents[i*2] = tangents[i*2+1] = new Vector4 (widthMod.x, widthMod.y, widthMod.z, 1);
 			
 			//Optional UV generation
-			if (segment.uvMapping == SegmentUVMapping.LocalLengthScale) {
+			if (segment.uvMapping == SegmentUVMapping.FollowMapping) {
 				if (i == 0) xLength = 0;
 				else xLength = (vertex-lastPoint).magnitude;
 				
@@ -337,7 +337,7 @@ public class SegmentRenderer : MonoBehaviour {
 			vertices[index] = vertices[0];
 			vertices[index+1] = vertices[1];
 			
-			if (segment.uvMapping == SegmentUVMapping.LocalLengthScale) {
+			if (segment.uvMapping == SegmentUVMapping.FollowMapping) {
 				uCoord = segLength / llWidth / segment.uLength;
 				
 				uv[index] = new Vector2 (uCoord, segment.vRange.x);
@@ -357,7 +357,7 @@ public class SegmentRenderer : MonoBehaviour {
 		}
 		
 		//Other types of UV Mapping
-		if (segment.uvMapping != SegmentUVMapping.LocalLengthScale) {
+		if (segment.uvMapping != SegmentUVMapping.FollowMapping) {
 			//Find Bounds (only 2d)
 			Vector2 size = new Vector2 (vertices[0].x, vertices[0].y);
 			Vector2 pos = new Vector2 (vertices[0].x, vertices[0].y);

@@ -7,7 +7,6 @@ public enum SegmentUVMapping
     /// Each extruded face is mapped the same (the original face is stretched over the whole surface).
     /// </summary>
     FollowMapping,
-    LocalLengthScale = FollowMapping,
     /// <summary>
     /// All faces are mapped relative to the world origin.
     /// </summary>
