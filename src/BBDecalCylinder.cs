@@ -188,7 +188,7 @@ public class BBDecalCylinder : BBDecalBase
 
 		}
 
-		if (uv1Operation == BBDecalUVOperation.CylindricalMapping)
+		if (uv1Operation == BBDecalUVOperation.Generated)
 		{
 			Vector3 v;
 			Vector3 outerN;

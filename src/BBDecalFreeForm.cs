@@ -162,7 +162,7 @@ public class BBDecalFreeForm : BBDecalBase
 		}
 
 
-		if (uv1Operation == BBDecalUVOperation.CylindricalMapping)
+		if (uv1Operation == BBDecalUVOperation.Generated)
 		{
 			Vector2 uv0;
 			Vector2 lr;
@@ -205,7 +205,7 @@ public class BBDecalFreeForm : BBDecalBase
 			}
 		}
 		
-		if (uv2Operation == BBDecalUVOperation.CylindricalMapping)
+		if (uv2Operation == BBDecalUVOperation.Generated)
 		{
 			Vector2 uv0;
 			Vector2 lr;

@@ -210,7 +210,7 @@ public class BBDecalOrthogonal : BBDecalBase
 			}
 		}
 
-		if (uv1Operation == BBDecalUVOperation.OrthoProjection)
+		if (uv1Operation == BBDecalUVOperation.Generated)
 		{
 			for (int i=0; i < tris.Count; i++)
 			{
@@ -243,7 +243,7 @@ public class BBDecalOrthogonal : BBDecalBase
 			}
 		}
 		
-		if (uv2Operation == BBDecalUVOperation.OrthoProjection)
+		if (uv2Operation == BBDecalUVOperation.Generated)
 		{
 			for (int i=0; i < tris.Count; i++)
 			{

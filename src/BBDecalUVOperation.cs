@@ -7,8 +7,6 @@ public enum BBDecalUVOperation
     /// Generated is 0, the default value for an unset field.
     /// </summary>
     Generated,
-    OrthoProjection = Generated,
-    CylindricalMapping = Generated,
     UseReceiverUV1,
     UseReceiverUV2
 }
