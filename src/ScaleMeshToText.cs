@@ -113,7 +113,7 @@ public class ScaleMeshToText : MonoBehaviour {
 
         Vector3[] newVertices = sharedMesh.vertices;
 
-        Renderer renderer = ((Component)textMesh).GetComponent<Renderer>();
+        Renderer renderer = textMesh.GetComponent<Renderer>();
         Bounds bounds = renderer.bounds;
         // Text bounds are in world space; dividing by localScale.x turns the width into mesh
         // units. With range 2, scale 1 and text width 3, ratio is 1.5 and diff is 1.

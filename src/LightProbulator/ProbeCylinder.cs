@@ -179,7 +179,7 @@ namespace LightProbulator
             for (int i = 0; i < positions.Count; i++)
             {
                 // Transform local position to world position
-                positions[i] = new ProbePointData(transform.TransformPoint((Vector3)(positions[i] + _center)), Importance);
+                positions[i] = new ProbePointData(transform.TransformPoint(positions[i] + _center), Importance);
             }
 
             return positions;
