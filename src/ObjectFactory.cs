@@ -51,7 +51,7 @@ public class ObjectFactory : MonoBehaviour
 		}
 		else
 		{
-			GameObject go = (GameObject)Instantiate(prototype);
+			GameObject go = Instantiate(prototype);
 			instance = go.GetComponent<ObjectFactoryInstance>();
 			if (instance == null)
 			{

@@ -218,7 +218,7 @@ public class ObjectRegistry : ScriptableObject {
 										Debug.LogWarning(register.name + " has null gameObjects, consider deletion", _instance);
 										continue;
 								}
-								GameObject go = (GameObject)Instantiate(variant.gameObject);
+								GameObject go = Instantiate(variant.gameObject);
 								Destroy(go, 0.1f);
 						}
 				}
