@@ -384,22 +384,22 @@ public class ProfileData : PelviVio.IJsonSerializable
     /// </summary>
     public static List<int> LoadIntData(JsonObject jsonObject, string dataName)
     {
-        return new List<int>(jsonObject.Get<int[]>(dataName, EmptyIntData));
+        return new List<int>(jsonObject.Get(dataName, EmptyIntData));
     }
 
     public static List<float> LoadFloatData(JsonObject jsonObject, string dataName)
     {
-        return new List<float>(jsonObject.Get<float[]>(dataName, EmptyFloatData));
+        return new List<float>(jsonObject.Get(dataName, EmptyFloatData));
     }
 
     public static List<string> LoadStringData(JsonObject jsonObject, string dataName)
     {
-        return new List<string>(jsonObject.Get<string[]>(dataName, EmptyStringData));
+        return new List<string>(jsonObject.Get(dataName, EmptyStringData));
     }
 
     public static List<bool> LoadBoolData(JsonObject jsonObject, string dataName)
     {
-        return new List<bool>(jsonObject.Get<bool[]>(dataName, EmptyBoolData));
+        return new List<bool>(jsonObject.Get(dataName, EmptyBoolData));
     }
 
     /// <summary>

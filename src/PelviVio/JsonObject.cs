@@ -345,15 +345,6 @@ namespace PelviVio
 			outValue = defaultValue;
 		}
 		
-		/// <summary>
-		/// Forwards to the non-generic overload taking T, so Get&lt;int[]&gt;( key, defaultValue ) runs
-		/// the int array getter. T must be a type that has such an overload.
-		/// </summary>
-		public T Get<T>( string key, T defaultValue )
-		{
-			return (T)GetType().GetMethod( "Get", new[] { typeof(string), typeof(T) } ).Invoke( this, new object[] { key, defaultValue } );
-		}
-		
 		/// Array Getters
 		/// Bool Array
 		public bool[] Get( string key, bool[] defaultValue )
