@@ -61,23 +61,23 @@ public class UIAmbientShadow : UIPolygonBase, IMeshModifier
 		{
 			// Capacity 54 is only a starting size; the list grows if the graphic emits more
 			// vertices.
-			List<UIVertex> list = new List<UIVertex>(54);
+			List<UIVertex> stream = new List<UIVertex>(54);
 			// Each point adds 6 edge vertices plus 3 per corner slice, so this is a lower bound;
 			// 3*(_segments+1) corner vertices overflow it and the list grows.
-			List<UIVertex> list2 = new List<UIVertex>(base.Points.Count * (6 + _segments));
-			vh.GetUIVertexStream(list);
-			List<UIPolygonPoint> list3 = new List<UIPolygonPoint>();
-			ResultantPoints(list3);
-			for (int i = 0; i < list3.Count; i++)
+			List<UIVertex> shadow = new List<UIVertex>(base.Points.Count * (6 + _segments));
+			vh.GetUIVertexStream(stream);
+			List<UIPolygonPoint> points = new List<UIPolygonPoint>();
+			ResultantPoints(points);
+			for (int i = 0; i < points.Count; i++)
 			{
-				AddEdge(list2, list3[i], list3[(i + 1) % list3.Count]);
-				AddCorner(list2, list3, i);
+				AddEdge(shadow, points[i], points[(i + 1) % points.Count]);
+				AddCorner(shadow, points, i);
 			}
 			// Shadow triangles go first in the stream so the graphic's own triangles draw over
 			// them.
-			list.InsertRange(0, list2);
+			stream.InsertRange(0, shadow);
 			vh.Clear();
-			vh.AddUIVertexTriangleStream(list);
+			vh.AddUIVertexTriangleStream(stream);
 		}
 	}
 
