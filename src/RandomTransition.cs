@@ -10,16 +10,16 @@ public class RandomTransition : StateMachineBehaviour {
 
     public string transitionTrigger = "Play";
 
-    private float f;
+    private float triggerTime;
 
     override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
-        f = Time.time + Random.Range(min, max);
+        triggerTime = Time.time + Random.Range(min, max);
     }
 
     override public void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
         // Keeps setting the trigger every update after the deadline until the transition leaves
         // this state.
-        if(Time.time > f) {
+        if(Time.time > triggerTime) {
             animator.SetTrigger(transitionTrigger);
         }
     }
