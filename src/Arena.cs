@@ -764,7 +764,7 @@ public class Arena : MonoBehaviour
 	private bool Movable(HexTile argTile)
 	{
 		// Flag bit 32 also marks a tile as never movable.
-		if (argTile == HexTile.spriteTile || (argTile.flags & 32u) > 0)
+		if (argTile == HexTile.spriteTile || (argTile.flags & HexTile.Fixed) > 0)
 		{
 			// Sprite is never movable!
 			return false;

@@ -64,7 +64,7 @@ public class HexBeast : HexTile, IVariable {
 		foreach(HexTile t in _adjacent) {
 			// The !_disabled test means only the first matching neighbour in _adjacent is handled
 			// each pass. Setting state presumably routes through SetState, which sets _disabled.
-			if(((t.flags & 16) > 0) && (t.tileType == distractorType) && !_disabled) { 
+			if(((t.flags & DistractBeast) > 0) && (t.tileType == distractorType) && !_disabled) { 
 				state = "disabled";
 				
 				// A permanent distraction consumes the distractor: it receives RemoveDistraction,
@@ -239,9 +239,9 @@ public class HexBeast : HexTile, IVariable {
 	{
 		// Tiles with flag 1 are never valid neighbours. Other tiles are valid if a distractor sits
 		// beside spriteTile, or if the tile is not the girl, or if the beast is disabled.
-		if((argTile.flags & 1) == 0) {
+		if((argTile.flags & BlockBeast) == 0) {
 			foreach(HexTile t in spriteTile.adjacent) {
-				if(((t.flags & 16) != 0) && (t.tileType == distractorType)) {
+				if(((t.flags & DistractBeast) != 0) && (t.tileType == distractorType)) {
 					return true;
 				}
 			}

@@ -30,12 +30,12 @@ public class HexCollectable : HexTile {
 		if(argState == "collected") {
 			// Collecting clears flags 8 and 32, so the girl no longer triggers Collect here. Reset
 			// sets them again.
-			_flags &= 0xFFFFFFFF ^ ((uint)8 | (uint)32);
+			_flags &= 0xFFFFFFFF ^ (Collectable | Fixed);
 		} else if(argState == string.Empty) {
 			if(collectable != null)
 				collectable.SetActive(true);
 			
-			_flags |= (uint)8 | (uint)32;
+			_flags |= Collectable | Fixed;
 		}
 	}
 	
@@ -44,7 +44,7 @@ public class HexCollectable : HexTile {
 		// collectable is dereferenced before the null check, so this assumes it is assigned.
 		bool was = collectable.activeInHierarchy;
 		if(collectable != null)
-			collectable.SetActive((_flags & ((uint)8 | (uint)32)) != 0);
+			collectable.SetActive((_flags & (Collectable | Fixed)) != 0);
 		
 		// The flower animation plays only when visibility actually changed.
 		if(collectable.activeInHierarchy != was) {

@@ -50,7 +50,7 @@ public class HexCollectableObstacle : HexTile, IVariable {
 	/// </summary>
 	void ScaleDown()
 	{
-		if(obstacle != null && (_flags & 32) == 0) 
+		if(obstacle != null && (_flags & Fixed) == 0) 
 			SelneVio.ScaleTo(obstacle, 
 				Vector3.zero,
 				0.375f,
@@ -74,15 +74,15 @@ public class HexCollectableObstacle : HexTile, IVariable {
 			}
 			// Collecting clears 8, so it cannot be collected again, and keeps 32, so the obstacle
 			// stays.
-			_flags = (_flags & (0xFFFFFFFF ^ ((uint)8 | (uint)32))) | (uint)32;	
+			_flags = (_flags & (0xFFFFFFFF ^ (Collectable | Fixed))) | Fixed;	
 		} else if (argState == "removed") {
 			// Flag 8 still set means the berry was uncollected, so removing now loses it.
-			if((_flags & 8) != 0) {
+			if((_flags & Collectable) != 0) {
 				AddAction(LostTileAction);
 			}
-			_flags &= 0xFFFFFFFF ^ ((uint)8 | (uint)32);
+			_flags &= 0xFFFFFFFF ^ (Collectable | Fixed);
 			// Flags 8 and 32 were cleared just above, so the bounce then shrink always runs here.
-			if((_flags & 32) == 0) {
+			if((_flags & Fixed) == 0) {
 				
 				Vector3 startPosition = obstacle.transform.localPosition;
 				Vector3 endPosition = obstacle.transform.localPosition + Vector3.up * 0.25f;
@@ -115,7 +115,7 @@ public class HexCollectableObstacle : HexTile, IVariable {
 				obstacle.transform.localScale = Vector3.one;
 			}
 			
-			_flags |= (uint)8 | (uint)32;
+			_flags |= Collectable | Fixed;
 		}
 	}
 	
@@ -131,7 +131,7 @@ public class HexCollectableObstacle : HexTile, IVariable {
 		// so the animation plays once per collection.
 		if(collectable.activeInHierarchy && collectable.activeSelf) {
 			if(collectable != null)
-				collectable.SetActive((_flags & 8) != 0);
+				collectable.SetActive((_flags & Collectable) != 0);
 			
 			if(state == "collected") {
 				GameController.Instance.statePlay.ShowCollectBerryAnimation(transform.position);

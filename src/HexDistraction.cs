@@ -67,21 +67,21 @@ public class HexDistraction : HexTile, IVariable {
 		
 		if(argString == "removed") {
 			// Clearing 16 stops beasts treating it as a distractor. Rabbits also lose 64.
-			_flags &= 0xFFFFFFFF ^ ((uint)16);
+			_flags &= 0xFFFFFFFF ^ DistractBeast;
 			if(tileType == "Rabbit") {
-				_flags &= 0xFFFFFFFF ^ ((uint)64);
+				_flags &= 0xFFFFFFFF ^ SteerRotation;
 			}
 		} else if (argString == string.Empty) {
 			EnableRenderers(_localDistractionObject, true);
-			_flags |= 16;
+			_flags |= DistractBeast;
 			if(tileType == "Rabbit") {
-				_flags |= 64;
+				_flags |= SteerRotation;
 			}
 		}
 	}
 	
 	public override void TileJumped() 
 	{		
-		EnableRenderers(_localDistractionObject, (_flags & 16) != 0);
+		EnableRenderers(_localDistractionObject, (_flags & DistractBeast) != 0);
 	}
 }

@@ -21,7 +21,7 @@ public class HexGirl : HexTile {
 		{
 			// Collecting runs before the validity pass, so this move's pickups count toward the
 			// flower check.
-			if((tile.flags & (uint)8) > 0)
+			if((tile.flags & Collectable) > 0)
 				tile.SendMessage("Collect", SendMessageOptions.DontRequireReceiver);
 		}
 		
@@ -73,7 +73,7 @@ public class HexGirl : HexTile {
 	
 	public override bool ValidTileAdjacency(HexTile argTile) {
 		// Tiles without flag 2, or disabled ones such as distracted beasts, do not block.
-		if((argTile.flags & 2) == 0 || argTile.disabled) {
+		if((argTile.flags & BlockGirl) == 0 || argTile.disabled) {
 			return true;
 		}
 		return false;

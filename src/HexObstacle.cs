@@ -101,7 +101,7 @@ public class HexObstacle : HexTile
 			if (tileType == "ScaryTree")
 			{
 				// Bit 2 is what isHazard reads, so a removed ScaryTree stops counting as a hazard.
-				_flags &= ~2u;
+				_flags &= ~BlockGirl;
 			}
 
 			// Move obstacle, then hide
@@ -157,7 +157,7 @@ public class HexObstacle : HexTile
 			_flags |= Fixed;
 			if (tileType == "ScaryTree")
 			{
-				_flags |= 2;
+				_flags |= BlockGirl;
 			}
 		}
 	}

@@ -185,8 +185,7 @@ public class HexTile : MonoBehaviour, ISpawnable
 
 	public bool isHazard
 	{
-		// Bit 2 is the same bit as BlockGirl.
-		get { return ((_flags & 2) != 0u); }
+		get { return ((_flags & BlockGirl) != 0u); }
 	}
 
 	public bool isMovable
@@ -270,7 +269,7 @@ public class HexTile : MonoBehaviour, ISpawnable
 			case "BerryBush":	_flags = 0u | Collectable | Fixed | RemovableObstacle; break;
 			case "Boulder":		_flags = 0u | Fixed; break;
 			case "Bush":		_flags = 0u | Fixed | RemovableObstacle; break;
-			case "CampFire":	_flags = 0u | Fixed | 1u; break;
+			case "CampFire":	_flags = 0u | Fixed | BlockBeast; break;
 			case "Cottage":		_flags = 0u | Fixed | Goal; break;
 			case "Flowers":		_flags = 0u | Collectable | Fixed; break;
 			case "Girl":		_flags = 0u | SteerRotation; break;
