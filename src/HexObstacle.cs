@@ -113,7 +113,7 @@ public class HexObstacle : HexTile
 					Vector3 p1 = obstacle.transform.localPosition + Vector3.up * 0.25f;
 					// Tips the obstacle 90 degrees while lifting it a quarter unit with a bounce,
 					// then shrinks it away.
-					SelneVio.RotateBy( obstacle, Quaternion.Euler(angle * 90), 0.75f, 
+					SelneVio.RotateBy( obstacle, Quaternion.Euler(angle * 90), obstacleFallTime, 
 						SelneVio.Options.ExtraJuice( (float t) => { obstacle.transform.localPosition = RetroMath.Lerp(p0, p1, t); } ).TweenBounceOut().CallbackEnd( (object o) => { ScaleDown(); } ).UseLocalSpace().Single("remove") );
 
 				}
@@ -174,7 +174,7 @@ public class HexObstacle : HexTile
 	{
 		if (obstacle != null && (_flags & Fixed) == 0u)
 		{
-			SelneVio.ScaleTo(obstacle, Vector3.zero, 0.75f/2, SelneVio.Options.CallbackEnd((object o) => { obstacle.SetActive(false); }).Single("remove"));
+			SelneVio.ScaleTo(obstacle, Vector3.zero, obstacleFallTime/2, SelneVio.Options.CallbackEnd((object o) => { obstacle.SetActive(false); }).Single("remove"));
 		}
 	}
 

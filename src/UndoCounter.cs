@@ -28,7 +28,7 @@ public class UndoCounter : MonoBehaviour
     void HandleUndo()
     {
         // The fill drops by a sixth per undo used: 0 is full, 3 is half, 6 or more is empty.
-        _undoIndicator.fillAmount = 1 - Mathf.Clamp01(Arena.CurrentUndoCount / 6f);
+        _undoIndicator.fillAmount = 1 - Mathf.Clamp01(Arena.CurrentUndoCount / (float)Arena.MaxUndos);
         _undoButtonDisable.enabled = !Arena.CanUndo;
     }
 }
