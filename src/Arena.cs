@@ -1337,7 +1337,7 @@ public class Arena : MonoBehaviour
 			SelneVio.StopAll(tiles[i].graphic);
 			// The sprite tile's graphic sits half a unit above its tile, and every other graphic
 			// sits at its tile's origin.
-			tiles[i].graphic.transform.localPosition = (tiles[i] == (HexTile)HexTile.spriteTile) ? (Vector3.up * 0.5f) : Vector3.zero;
+			tiles[i].graphic.transform.localPosition = (tiles[i] == HexTile.spriteTile) ? (Vector3.up * 0.5f) : Vector3.zero;
 		}
 
 		if (stopAnimations)

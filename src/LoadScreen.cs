@@ -162,7 +162,7 @@ public class LoadScreen : MonoBehaviour
     /// </summary>
     void UpdateProgress(float target, bool updateTitles)
     {
-        _anchor.anchorMax = _anchor.anchorMin = ((Vector3)RetroMath.Lerp(_startPosition, _endPosition, Mathf.SmoothStep(0f, 1f, target)));
+        _anchor.anchorMax = _anchor.anchorMin = RetroMath.Lerp(_startPosition, _endPosition, Mathf.SmoothStep(0f, 1f, target));
         if (updateTitles)
         {
             _title.text = titles[Mathf.RoundToInt(target * _showTitles)];
