@@ -834,11 +834,9 @@ public class Arena : MonoBehaviour
 
 			HexTile.lastMovedTile = moveTile;
 
-			// TestAllTiles returns true when every tile passes, so "unplayable" being true means
-			// the move is accepted.
-			bool unplayable = TestAllTiles();
+			bool passed = TestAllTiles();
 
-			if (unplayable)
+			if (passed)
 			{
 				RefreshBoard();
 
