@@ -1366,19 +1366,19 @@ public class Arena : MonoBehaviour
 	
 	private UndoState GetBoardState()
 	{
-		UndoState index = new UndoState();
-		index.collectedBerries = collectedBerries;
-		index.collectedFlowers = collectedFlowers;
-		index.moves = moves;
+		UndoState state = new UndoState();
+		state.collectedBerries = collectedBerries;
+		state.collectedFlowers = collectedFlowers;
+		state.moves = moves;
 		for (int i = 0; i < tiles.Count; i++)
 		{
-			index.tiles[i] = new UndoState.TileState();
-			index.tiles[i].position = tiles[i].transform.position;
-			index.tiles[i].rotation = tiles[i].graphic.transform.rotation;
-			index.tiles[i].state = tiles[i].state;
-			index.tiles[i].lastMove = tiles[i].MovedTurn;
+			state.tiles[i] = new UndoState.TileState();
+			state.tiles[i].position = tiles[i].transform.position;
+			state.tiles[i].rotation = tiles[i].graphic.transform.rotation;
+			state.tiles[i].state = tiles[i].state;
+			state.tiles[i].lastMove = tiles[i].MovedTurn;
 		}
-		return index;
+		return state;
 	}
 	private void UndoPush()
 	{
@@ -1389,19 +1389,19 @@ public class Arena : MonoBehaviour
 			return;
 		}
 	
-		UndoState index = new UndoState();
-		index.collectedBerries = collectedBerries;
-		index.collectedFlowers = collectedFlowers;
-		index.moves = moves;
+		UndoState state = new UndoState();
+		state.collectedBerries = collectedBerries;
+		state.collectedFlowers = collectedFlowers;
+		state.moves = moves;
 		for (int i = 0; i < tiles.Count; i++)
 		{
-			index.tiles[i] = new UndoState.TileState();
-			index.tiles[i].position = tiles[i].transform.position;
-			index.tiles[i].rotation = tiles[i].graphic.transform.rotation;
-			index.tiles[i].state = tiles[i].state;
-			index.tiles[i].lastMove = tiles[i].MovedTurn;
+			state.tiles[i] = new UndoState.TileState();
+			state.tiles[i].position = tiles[i].transform.position;
+			state.tiles[i].rotation = tiles[i].graphic.transform.rotation;
+			state.tiles[i].state = tiles[i].state;
+			state.tiles[i].lastMove = tiles[i].MovedTurn;
 		}
-		undo = bbArrayUtility<UndoState>.Appended(undo, index);
+		undo = bbArrayUtility<UndoState>.Appended(undo, state);
 	}
 	public void UndoLastMove()
 	{
