@@ -647,16 +647,16 @@ public class Profile : ProfileData
 		return newLevels.Count > 0;
 	}
 
-	private void ShowNewLevel(int spriteIndex)
+	private void ShowNewLevel(int levelIndex)
 	{
 		if (newLevels == null)
 		{
 			newLevels = new List<int>();
 		}
 
-		if (!newLevels.Contains (spriteIndex))
+		if (!newLevels.Contains (levelIndex))
 		{
-			newLevels.Add (spriteIndex);
+			newLevels.Add (levelIndex);
 		}
 
 		Profiles.SaveCurrentProfile ();
