@@ -764,7 +764,7 @@ public class Arena : MonoBehaviour
 	private bool Movable(HexTile argTile)
 	{
 		// Flag bit 32 also marks a tile as never movable.
-		if (argTile == HexTile.spriteTile || (argTile.flags & 32u) > 0)
+		if (argTile == HexTile.spriteTile || (argTile.flags & HexTile.Fixed) > 0)
 		{
 			// Sprite is never movable!
 			return false;
@@ -834,11 +834,9 @@ public class Arena : MonoBehaviour
 
 			HexTile.lastMovedTile = moveTile;
 
-			// TestAllTiles returns true when every tile passes, so "unplayable" being true means
-			// the move is accepted.
-			bool unplayable = TestAllTiles();
+			bool passed = TestAllTiles();
 
-			if (unplayable)
+			if (passed)
 			{
 				RefreshBoard();
 
@@ -1337,7 +1335,7 @@ public class Arena : MonoBehaviour
 			SelneVio.StopAll(tiles[i].graphic);
 			// The sprite tile's graphic sits half a unit above its tile, and every other graphic
 			// sits at its tile's origin.
-			tiles[i].graphic.transform.localPosition = (tiles[i] == (HexTile)HexTile.spriteTile) ? (Vector3.up * 0.5f) : Vector3.zero;
+			tiles[i].graphic.transform.localPosition = (tiles[i] == HexTile.spriteTile) ? (Vector3.up * 0.5f) : Vector3.zero;
 		}
 
 		if (stopAnimations)
@@ -1368,19 +1366,19 @@ public class Arena : MonoBehaviour
 	
 	private UndoState GetBoardState()
 	{
-		UndoState index = new UndoState();
-		index.collectedBerries = collectedBerries;
-		index.collectedFlowers = collectedFlowers;
-		index.moves = moves;
+		UndoState state = new UndoState();
+		state.collectedBerries = collectedBerries;
+		state.collectedFlowers = collectedFlowers;
+		state.moves = moves;
 		for (int i = 0; i < tiles.Count; i++)
 		{
-			index.tiles[i] = new UndoState.TileState();
-			index.tiles[i].position = tiles[i].transform.position;
-			index.tiles[i].rotation = tiles[i].graphic.transform.rotation;
-			index.tiles[i].state = tiles[i].state;
-			index.tiles[i].lastMove = tiles[i].MovedTurn;
+			state.tiles[i] = new UndoState.TileState();
+			state.tiles[i].position = tiles[i].transform.position;
+			state.tiles[i].rotation = tiles[i].graphic.transform.rotation;
+			state.tiles[i].state = tiles[i].state;
+			state.tiles[i].lastMove = tiles[i].MovedTurn;
 		}
-		return index;
+		return state;
 	}
 	private void UndoPush()
 	{
@@ -1391,19 +1389,19 @@ public class Arena : MonoBehaviour
 			return;
 		}
 	
-		UndoState index = new UndoState();
-		index.collectedBerries = collectedBerries;
-		index.collectedFlowers = collectedFlowers;
-		index.moves = moves;
+		UndoState state = new UndoState();
+		state.collectedBerries = collectedBerries;
+		state.collectedFlowers = collectedFlowers;
+		state.moves = moves;
 		for (int i = 0; i < tiles.Count; i++)
 		{
-			index.tiles[i] = new UndoState.TileState();
-			index.tiles[i].position = tiles[i].transform.position;
-			index.tiles[i].rotation = tiles[i].graphic.transform.rotation;
-			index.tiles[i].state = tiles[i].state;
-			index.tiles[i].lastMove = tiles[i].MovedTurn;
+			state.tiles[i] = new UndoState.TileState();
+			state.tiles[i].position = tiles[i].transform.position;
+			state.tiles[i].rotation = tiles[i].graphic.transform.rotation;
+			state.tiles[i].state = tiles[i].state;
+			state.tiles[i].lastMove = tiles[i].MovedTurn;
 		}
-		undo = bbArrayUtility<UndoState>.Appended(undo, index);
+		undo = bbArrayUtility<UndoState>.Appended(undo, state);
 	}
 	public void UndoLastMove()
 	{
