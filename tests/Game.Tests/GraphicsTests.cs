@@ -362,7 +362,7 @@ public class GraphicsTests : EngineTest
 		// Each frame's render pass sends OnPostRender to the camera's scripts.
 		for (int i = 0; i < 11; i++)
 		{
-			Wait(1 / 60f);
+			Wait(Program.FrameTime);
 			if (i == 7)
 			{
 				Assert.Equal(0f, flare.Occlusion(layer));
@@ -596,7 +596,7 @@ public class GraphicsTests : EngineTest
 
 		// Entering Idle drew the delay; the first update past it set the trigger, and Play started the frame after.
 		Assert.Single(played.times);
-		Assert.InRange(played.times[0] - deadline, 1 / 60f, 2.01f / 60f);
+		Assert.InRange(played.times[0] - deadline, Program.FrameTime, 2.01f * Program.FrameTime);
 	}
 
 	[Fact]
@@ -866,10 +866,10 @@ public class GraphicsTests : EngineTest
 		// A held touch on the middle light fades it in again, past full brightness.
 		Input.SetMousePosition(camera.WorldToScreenPoint(Vector3.zero));
 		Input.SetKey(KeyCode.Mouse0, true);
-		Wait(2 / 60f);
+		Wait(2 * Program.FrameTime);
 		Input.SetKey(KeyCode.Mouse0, false);
 		float low = 1, high = 0;
-		for (int i = 0; i < 100; i++, Wait(1 / 60f))
+		for (int i = 0; i < 100; i++, Wait(Program.FrameTime))
 		{
 			low = Mathf.Min(low, red(1));
 			high = Mathf.Max(high, red(1));

@@ -40,7 +40,7 @@ public class MenuTests : EngineTest
 		foreach (var (phase, x) in new[] { (TouchPhase.Began, 0f), (TouchPhase.Canceled, 0f), (TouchPhase.Began, 0f), (TouchPhase.Ended, -centre.x) })
 		{
 			Input.SetTouches(new Touch { phase = phase, position = centre + new Vector2(x, 0f) });
-			Wait(1 / 60f);
+			Wait(Program.FrameTime);
 			if (phase >= TouchPhase.Ended)
 			{
 				Input.SetTouches();

@@ -113,7 +113,7 @@ public class MetaTests : EngineTest
 			baubles.GetComponent<ParticleEmitter>().particles.Select(p => p.position));
 		// The baubles chase: a set shows at full brightness in its phase and dimmed in the others.
 		var shades = new HashSet<Color>();
-		for (int i = 0; i < 90; i++, Wait(1 / 60f))
+		for (int i = 0; i < 90; i++, Wait(Program.FrameTime))
 			shades.Add(baubles.GetComponent<ParticleEmitter>().particles[0].color);
 		Assert.Equal(new HashSet<Color> { Color.yellow, Color.Lerp(Color.yellow, Color.black, 0.5f) }, shades);
 		// A light added to a set in the inspector gets its quad.
