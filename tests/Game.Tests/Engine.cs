@@ -75,8 +75,8 @@ public abstract class EngineTest : IDisposable
 		foreach (var entry in _statics)
 			entry.field.SetValue(null, Copy(entry.value));
 		PlayerPrefs.SetString("Language", "en-GB");
-		var boot = new System.Action(() => { Scenes.Register(); EngineLoop.Boot(); });
-		boot();
+		Scenes.Register();
+		EngineLoop.Boot();
 		if (board.Length > 0)
 		{
 			var tiles = Enumerable.Range(0, 64).Select(i => "{\"tileType\":\"" + board.Where(b => b.cell == i).Select(b => b.type).DefaultIfEmpty("Null").First() + "\"}");
