@@ -3,7 +3,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The engine surfaces as the game's own components use them: clicks, picking and triggers.</summary>
+/// <summary>The engine surfaces as the game's own components use them: clicks and picking.</summary>
 public class SurfaceTests : EngineTest
 {
 	[Fact]
