@@ -85,68 +85,68 @@ public class UIAmbientShadow : UIPolygonBase, IMeshModifier
 	{
 		// Outward normals of the incoming and outgoing edges; the corner fan sweeps between them
 		// to close the gap left by the two edge quads.
-		Vector2 vector = points[RetroMath.Repeat(index - 1, points.Count)].position - points[index].position;
-		vector.Normalize();
-		Vector2 v = new Vector2(vector.y, 0f - vector.x);
-		Vector2 vector2 = points[index].position - points[RetroMath.Repeat(index + 1, points.Count)].position;
-		vector2.Normalize();
-		Vector2 v2 = new Vector2(vector2.y, 0f - vector2.x);
+		Vector2 inEdge = points[RetroMath.Repeat(index - 1, points.Count)].position - points[index].position;
+		inEdge.Normalize();
+		Vector2 inNormal = new Vector2(inEdge.y, 0f - inEdge.x);
+		Vector2 outEdge = points[index].position - points[RetroMath.Repeat(index + 1, points.Count)].position;
+		outEdge.Normalize();
+		Vector2 outNormal = new Vector2(outEdge.y, 0f - outEdge.x);
 		// With _segments = 3 the fan has 4 slices, each spanning a quarter of the angle between
 		// the normals.
-		float num = 1f / (float)(_segments + 1);
+		float slice = 1f / (_segments + 1);
 		Color color = _color;
 		color.a = 0f;
 		// Each slice is one triangle: opaque corner vertex plus two transparent rim vertices at
 		// _radius.
 		for (int i = 0; i < _segments + 1; i++)
 		{
-			UIVertex simpleVert = new UIVertex();
-			simpleVert.position = points[index].position;
-			simpleVert.color = _color;
-			simpleVert.uv0 = _uv;
-			verts.Add(simpleVert);
-			simpleVert.position = points[index].position + (Vector2)Vector3.Slerp(v, v2, (float)i * num) * _radius;
-			simpleVert.color = color;
-			simpleVert.uv0 = _uv;
-			verts.Add(simpleVert);
-			simpleVert.position = points[index].position + (Vector2)Vector3.Slerp(v, v2, (float)(i + 1) * num) * _radius;
-			simpleVert.color = color;
-			simpleVert.uv0 = _uv;
-			verts.Add(simpleVert);
+			UIVertex vertex = new UIVertex();
+			vertex.position = points[index].position;
+			vertex.color = _color;
+			vertex.uv0 = _uv;
+			verts.Add(vertex);
+			vertex.position = points[index].position + (Vector2)Vector3.Slerp(inNormal, outNormal, i * slice) * _radius;
+			vertex.color = color;
+			vertex.uv0 = _uv;
+			verts.Add(vertex);
+			vertex.position = points[index].position + (Vector2)Vector3.Slerp(inNormal, outNormal, (i + 1) * slice) * _radius;
+			vertex.color = color;
+			vertex.uv0 = _uv;
+			verts.Add(vertex);
 		}
 	}
 
 	private void AddEdge(List<UIVertex> verts, UIPolygonPoint point1, UIPolygonPoint point2)
 	{
-		Vector2 vector = point2.position - point1.position;
-		vector.Normalize();
-		// Normal rotated the opposite way from AddCorner's only because this vector points from
+		Vector2 direction = point2.position - point1.position;
+		direction.Normalize();
+		// Normal rotated the opposite way from AddCorner's only because this direction points from
 		// point1 to point2; both land on the same side.
-		Vector2 vector2 = new Vector2(0f - vector.y, vector.x);
-		UIVertex simpleVert = new UIVertex();
-		simpleVert.position = point1.position;
-		simpleVert.color = _color;
-		simpleVert.uv0 = _uv;
-		UIVertex simpleVert2 = new UIVertex();
-		simpleVert2.position = point2.position;
-		simpleVert2.color = _color;
-		simpleVert2.uv0 = _uv;
+		Vector2 normal = new Vector2(0f - direction.y, direction.x);
+		UIVertex start = new UIVertex();
+		start.position = point1.position;
+		start.color = _color;
+		start.uv0 = _uv;
+		UIVertex end = new UIVertex();
+		end.position = point2.position;
+		end.color = _color;
+		end.uv0 = _uv;
 		Color color = _color;
 		color.a = 0f;
-		UIVertex simpleVert3 = new UIVertex();
-		simpleVert3.position = point1.position + vector2 * _radius;
-		simpleVert3.color = color;
-		simpleVert3.uv0 = _uv;
-		UIVertex simpleVert4 = new UIVertex();
-		simpleVert4.position = point2.position + vector2 * _radius;
-		simpleVert4.color = color;
-		simpleVert4.uv0 = _uv;
+		UIVertex outerStart = new UIVertex();
+		outerStart.position = point1.position + normal * _radius;
+		outerStart.color = color;
+		outerStart.uv0 = _uv;
+		UIVertex outerEnd = new UIVertex();
+		outerEnd.position = point2.position + normal * _radius;
+		outerEnd.color = color;
+		outerEnd.uv0 = _uv;
 		// Two triangles forming the quad from the opaque edge to the transparent offset edge.
-		verts.Add(simpleVert2);
-		verts.Add(simpleVert);
-		verts.Add(simpleVert3);
-		verts.Add(simpleVert2);
-		verts.Add(simpleVert3);
-		verts.Add(simpleVert4);
+		verts.Add(end);
+		verts.Add(start);
+		verts.Add(outerStart);
+		verts.Add(end);
+		verts.Add(outerStart);
+		verts.Add(outerEnd);
 	}
 }
