@@ -60,11 +60,11 @@ public class UnlockableDock : MonoBehaviour
 			buttons[i].gameObject.SetActive(false);
 		}
 		prototype.gameObject.SetActive(false);
-		int num = 0;
-		List<string> list = null;
+		int shown = 0;
+		List<string> names = null;
 		// Sprite names come from the registry variants; anything else is named after the
 		// Arena.Season values.
-		list = ((unlockType == Unlockable.Sprite) ? ObjectRegistry.GetVariantNames(unlockSubType) : new List<string>(Enum.GetNames(typeof(Arena.Season))));
+		names = ((unlockType == Unlockable.Sprite) ? ObjectRegistry.GetVariantNames(unlockSubType) : new List<string>(Enum.GetNames(typeof(Arena.Season))));
 		dragArea.horizontalNormalizedPosition = 0f;
 		for (int j = 0; j < unlocked.Count; j++)
 		{
@@ -82,18 +82,18 @@ public class UnlockableDock : MonoBehaviour
 			}
 			// Indices past the end of the name list are hidden, as are locked entries flagged
 			// hideIfLocked.
-			if (list.Count > unlocked[j].index && (UnlockManager.Instance.IsUnlocked(unlocked[j].unlockable, unlocked[j].index) || !unlocked[j].hideIfLocked))
+			if (names.Count > unlocked[j].index && (UnlockManager.Instance.IsUnlocked(unlocked[j].unlockable, unlocked[j].index) || !unlocked[j].hideIfLocked))
 			{
 				unlockButton.gameObject.SetActive(false);
-				unlockButton.name = "Unlock_" + list[unlocked[j].index];
+				unlockButton.name = "Unlock_" + names[unlocked[j].index];
 				unlockButton.transform.SetParent(prototype.transform.parent);
-				// Only shown buttons advance num, so hidden entries leave no gap in the row.
-				unlockButton.transform.localPosition = prototype.transform.localPosition + Vector3.right * num * spacing;
+				// Only shown buttons advance the count, so hidden entries leave no gap in the row.
+				unlockButton.transform.localPosition = prototype.transform.localPosition + Vector3.right * shown * spacing;
 				unlockButton.transform.localScale = prototype.transform.localScale;
 				unlockButton.transform.localRotation = prototype.transform.localRotation;
-				unlockButton.Set(list[unlocked[j].index], unlocked[j].index, unlockType, unlockSubType);
+				unlockButton.Set(names[unlocked[j].index], unlocked[j].index, unlockType, unlockSubType);
 				unlockButton.gameObject.SetActive(true);
-				num++;
+				shown++;
 			}
 			else
 			{
@@ -119,7 +119,7 @@ public class UnlockableDock : MonoBehaviour
 			SelneVio.NextThink(1, delegate
 			{
 				// Normalised position of the selected button; e.g. third of five gives 2/4 = 0.5.
-				ScrollTo((btns.Count > 1) ? ((float)idx / (float)(btns.Count - 1)) : 0f, animated);
+				ScrollTo((btns.Count > 1) ? ((float)idx / (btns.Count - 1)) : 0f, animated);
 			});
 		}
 	}
